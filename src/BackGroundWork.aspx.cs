@@ -425,7 +425,7 @@ namespace XF_Web_Concise
                             result = "0:没有该订单信息";
                             return;
                         }
-                        result = "v:" + orderno + "@@tableStr";
+                        result = "v:" + orderno + "@@" + GetTrHTML(dt, orderno, ordertotal, ordertime, orderstatus);
                         return;
                     }
                     else
@@ -1746,6 +1746,7 @@ namespace XF_Web_Concise
         //发送电子相片
         private void SendElecPhoto(string orderno)
         {
+            result = PrivateFun.SendElecPhoto(orderno);
         }
 
         //参与调查
@@ -2153,7 +2154,7 @@ namespace XF_Web_Concise
                         break;
                     case "LOGOUT":
                         Session.Clear();
-                        Response.Write("1:退出成功");
+                        result = "1:退出成功";
                         break;
                     default:
                         throw new Exception("参数类型不正确");

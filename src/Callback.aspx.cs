@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using System.IO;
 using System.Text;
 using SolaUtils;
-using XFCommon;
 using System.Data;
 
 namespace XF_Web_Concise

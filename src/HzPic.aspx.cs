@@ -87,8 +87,8 @@ namespace XF_Web_Concise
                 {
                     dbUn = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     sql = "select x.xp,c.zjlx,c.czdz,to_char(c.check_time,'yyyy-mm-dd hh24:mi:ss') as cjsj,c.xpbz from "
-                    + picTableName + "_" + Bzztc.PictureIdFunc.PrivateFun.GetPictureMonth(picture_id) 
-                    + " x,u_check_info_" + Bzztc.PictureIdFunc.PrivateFun.GetPictureMonth(picture_id) + " c where x.picture_id=c.picture_Id and "
+                    + picTableName + "_" + PrivateFun.GetPictureMonth(picture_id) 
+                    + " x,u_check_info_" + PrivateFun.GetPictureMonth(picture_id) + " c where x.picture_id=c.picture_Id and "
                     + " x.picture_id='" + SqlText(picture_id) + "'";
                     try
                     {
@@ -179,7 +179,7 @@ namespace XF_Web_Concise
                                         {
                                             dbUn = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                                         }
-                                        sql = "select user_id from u_check_info_" + Bzztc.PictureIdFunc.PrivateFun.GetPictureMonth(picture_id)
+                                        sql = "select user_id from u_check_info_" + PrivateFun.GetPictureMonth(picture_id)
                                     + " where picture_id='" + SqlText(picture_id) + "'";
                                         try
                                         {

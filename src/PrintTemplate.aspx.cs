@@ -10,7 +10,6 @@ using System.Web.UI.WebControls.WebParts;
 using SolaUtils;
 using Bzztc.PictureIdFunc;
 
-using UPOPSDK;
 
 namespace XF_Web_Concise
 {

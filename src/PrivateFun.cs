@@ -5,7 +5,6 @@ using System.Text;
 using SolaUtils;
 using System.Web;
 using System.Xml;
-using UPOPSDK;
 
 namespace XF_Web_Concise
 {
@@ -963,7 +962,7 @@ namespace XF_Web_Concise
         #endregion
 
         #region 推送电子邮件信封
-        private static string SendElecPhoto(string orderno)
+        public static string SendElecPhoto(string orderno)
         {
             OracleDB db = null;
             DataTable dt = null;
