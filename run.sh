@@ -24,6 +24,7 @@ fi
 dotnet build src/XF_Web_Concise.csproj -nologo -v q
 dotnet build stubs/web/StubServices.csproj -nologo -v q
 gcc -shared -fPIC -O2 -o src/bin/libDllDrawManContour.so stubs/contour/DllDrawManContour.c
+ln -sfn App_Data src/App_data   # HzPic.aspx reads ~/App_data/; Mono's file names are case-sensitive
 if [ ! -f src/js/md5.min.js ]; then
   npm install --silent --no-save --prefix build/npm blueimp-md5@2.19.0
   mkdir -p src/js && cp build/npm/node_modules/blueimp-md5/js/md5.min.js src/js/
