@@ -31,6 +31,12 @@ if [ ! -f src/js/md5.min.js ]; then
 fi
 
 # MariaDB: the main database xfdb and the backup one xfbudb, user xf on 127.0.0.1.
+# Oracle's unquoted names are case-insensitive (the site writes EDZ_ORDER_ID and edz_order_id).
+cnf=/etc/mysql/mariadb.conf.d/99-xf-oracle-names.cnf
+if [ ! -f $cnf ]; then
+  printf '[mysqld]\nlower_case_table_names=1\n' > $cnf
+  service mariadb stop >/dev/null 2>&1 || true
+fi
 mysqladmin ping >/dev/null 2>&1 || service mariadb start >/dev/null
 if [ "$mode" = test ]; then mysql -e "drop database if exists xfdb; drop database if exists xfbudb"; fi
 if ! mysql -e "use xfdb" 2>/dev/null; then
@@ -56,9 +62,9 @@ http {
   client_body_temp_path $RUN/tmp/body; proxy_temp_path $RUN/tmp/proxy; fastcgi_temp_path $RUN/tmp/fastcgi;
   uwsgi_temp_path $RUN/tmp/uwsgi; scgi_temp_path $RUN/tmp/scgi;
   server { listen 127.0.0.1:8080; root $ROOT/src; index default.aspx;
-    location / { fastcgi_pass 127.0.0.1:9000; include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO ""; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } }
+    location / { fastcgi_pass 127.0.0.1:9000; include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO ""; fastcgi_param HTTP_HOST \$host:\$server_port; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } }
   server { listen 127.0.0.1:8081; root $ROOT/stubs/web;
-    location / { fastcgi_pass 127.0.0.1:9001; include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO ""; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } }
+    location / { fastcgi_pass 127.0.0.1:9001; include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO ""; fastcgi_param HTTP_HOST \$host:\$server_port; fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } }
 }
 CONF
 export MONO_IOMAP=all LD_LIBRARY_PATH=$ROOT/src/bin

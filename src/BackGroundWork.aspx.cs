@@ -1892,7 +1892,7 @@ namespace XF_Web_Concise
                     result = "0:没有该图像号的数据";
                     return;
                 }
-                if (Pwd != DateTime.Parse(dt.Rows[0][2].ToString()).ToString("hhmmss") && Pwd != DateTime.Parse(dt.Rows[0][2].ToString()).ToString("HHmmss"))
+                if (Pwd != DateTime.Parse(dt.Rows[0]["采集时间"].ToString()).ToString("hhmmss") && Pwd != DateTime.Parse(dt.Rows[0]["采集时间"].ToString()).ToString("HHmmss"))
                 {
                     if (PictureIdInfo.GetPicturePwd(Pid) != Pwd)
                     {
