@@ -79,6 +79,7 @@ done
 echo "serving http://127.0.0.1:8080/ (stand-ins on http://127.0.0.1:8081/)"
 
 if [ "$mode" = test ]; then
+  trap 'nginx -c "$RUN/nginx.conf" -s stop; pkill -f fastcgi-mono-server4' EXIT
   dotnet test tests/XF.Tests.csproj -nologo
 else
   wait
