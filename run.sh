@@ -48,7 +48,7 @@ if ! mysql -e "use xfdb" 2>/dev/null; then
 fi
 
 # The stand-in services and the site under Mono's FastCGI server, behind nginx.
-[ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -s stop 2>/dev/null || true
+pkill -f "build/run/nginx.conf" || true
 pkill -f fastcgi-mono-server4 || true
 sleep 1
 mkdir -p "$RUN/tmp" "$RUN/E:"   # Callback.aspx writes E:\1.txt, which Mono maps to ./E:/1.txt
@@ -79,7 +79,7 @@ done
 echo "serving http://127.0.0.1:8080/ (stand-ins on http://127.0.0.1:8081/)"
 
 if [ "$mode" = test ]; then
-  trap 'nginx -c "$RUN/nginx.conf" -s stop; pkill -f fastcgi-mono-server4' EXIT
+  trap 'pkill -f "build/run/nginx.conf"; pkill -f fastcgi-mono-server4' EXIT
   dotnet test tests/XF.Tests.csproj -nologo
 else
   wait
