@@ -128,8 +128,8 @@ public class OrderTests
         Assert.Equal(1L, Site.Scalar("select count(*) from torlatec_email_queue where order_number=@p0 and email=@p1", o[0], site.Email));
         Assert.Equal(1L, Site.Scalar("select count(*) from torlatec_certificate_photo_gallery where user_id=@p0 and picture_id=@p1", site.Uid, pid));
         Assert.Equal(2.6, Site.Scalar("select amount from torlatec_agent_funding_record where user_id=@p0", site.Uid));
-        Assert.False(File.Exists(Path.Combine(Site.Root, "src", "Log", "remote_" + DateTime.Now.ToString("yyyyMMdd") + ".log"))
-            && File.ReadAllText(Path.Combine(Site.Root, "src", "Log", "remote_" + DateTime.Now.ToString("yyyyMMdd") + ".log")).Contains("签名错误"));
+        string remoteLog = Path.Combine(Site.Root, "src", "Log", "remote_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+        Assert.False(File.Exists(remoteLog) && File.ReadAllText(remoteLog).Contains("签名错误"));   // SetPayStatus took the signs
         Assert.StartsWith("1:" + o[0] + "#", await site.Get(BGW, "type", "FKQR", "orderno", o[0]));
         Assert.Equal("1:成功", await site.Get(BGW, "type", "ELECPHOTO", "orderno", o[0]));
         Assert.Equal(2L, Site.Scalar("select count(*) from torlatec_email_queue where order_number=@p0", o[0]));

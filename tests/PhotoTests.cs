@@ -131,8 +131,8 @@ public class PhotoTests
         Assert.Contains("没有图像号或图像号格式不正确", await site.Get("huizhi.aspx", "pid", pid, "pcode", "X"));
         Assert.Contains("iframe id=\"receipt\" src=\"huizhi.aspx?pid=" + pid + "&amp;pcode=" + pcode, await site.Get("printhuizhi.aspx", "pid", pid, "pcode", pcode));
 
-        string hz = await site.Get("HZ/huizhi_edzgd.aspx", "pid", pid, "pcode", Site.Md5(pid + "PID_CODE_KEY_PLACEHOLDER"));
-        Assert.Contains("<span id=\"zjlx\">居民身份证</span>", hz);
+        foreach (string kind in new[] { "bay", "crjamhxz", "crjcq", "crjgz", "crjyn", "edzgd", "edzgdzh", "edzgx", "edzhn", "edzjj", "shbzk", "shbzkst" })
+            Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get("HZ/huizhi_" + kind + ".aspx", "pid", pid, "pcode", Site.Md5(pid + "PID_CODE_KEY_PLACEHOLDER")));
         Assert.Equal("", await site.Get("HZ/huizhi_edzgd.aspx", "pid", pid, "pcode", "X"));
         string old = Site.Pid(400);
         Assert.Contains("该相片已过期", await site.Get("HZ/huizhi_bay.aspx", "pid", old, "pcode", Site.Md5(old + "PID_CODE_KEY_PLACEHOLDER")));
