@@ -27,7 +27,8 @@ function placeOrder() {
     call('BackGroundWork', { type: 'GNO', info: info.join('#'), paysign: '<%= paysign %>' }, function (r) {
         if (r.charAt(0) != '1') { show('soMsg', message(r)); return; }
         var orderno = message(r).split('#')[0];
-        document.cookie = 'o_list=' + encodeURIComponent(orderno);
+        var list = document.cookie.match(/(?:^|; )o_list=([^;]*)/);
+        document.cookie = 'o_list=' + (list ? list[1] + '%2C' : '') + encodeURIComponent(orderno);
         call('BackGroundWork', { type: 'SUBMITORDEROK', orderno: orderno }, function () { location = 'payorder.aspx?orderno=' + encodeURIComponent(message(r)); });
     });
 }

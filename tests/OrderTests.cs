@@ -65,6 +65,8 @@ public class OrderTests
         Assert.Contains("GoOrderDetail(\"" + o[0] + "\")", list);
         Assert.Contains("图像号：" + other, list);
         Assert.Equal("0:该相片已在订单列表中#" + pid, await site.Get(BGW, "type", "TXCX", "info", "other#" + pid + "#1"));
+        Assert.StartsWith("v:" + o[0] + "@@<tr id='" + o[0] + "tr'", await site.Get(BGW, "type", "TXCX", "info", "order#" + o[0] + "#" + site.Email));
+        Assert.Equal("0:邮箱号错误", await site.Get(BGW, "type", "TXCX", "info", "order#" + o[0] + "#x" + site.Email));
 
         var guest = new Site();
         guest.Cookie("o_list", o[0]);
