@@ -78,6 +78,7 @@ namespace SolaUtils
 
         // A date column or sysdate plus or minus whole days: Oracle's DATE arithmetic.
         private static readonly Regex DateDays = new Regex(@"\b(sysdate|\w+_time)\s*([+-])\s*(\d+)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex ToCharStart = new Regex(@"\bto_char\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex ToDate = new Regex(@"\bto_date\s*\(\s*('(?:[^']|'')*')\s*,\s*'([^']*)'\s*\)", RegexOptions.IgnoreCase);
 
         public static string Translate(string sql)
@@ -100,8 +101,7 @@ namespace SolaUtils
             StringBuilder sb = new StringBuilder();
             int pos = 0;
             Match m;
-            Regex start = new Regex(@"\bto_char\s*\(", RegexOptions.IgnoreCase);
-            while ((m = start.Match(sql, pos)).Success)
+            while ((m = ToCharStart.Match(sql, pos)).Success)
             {
                 int open = m.Index + m.Length, depth = 1, i = open;
                 bool comma = false, quoted = false;
