@@ -4,9 +4,10 @@ public class OrderTests
 {
     const string BGW = "BackGroundWork.aspx";
 
-    /// <summary>Places an order for the photo through BackGroundWork GNO, as submitorder.aspx does; answers orderno, payno.</summary>
+    /// <summary>Places an order for a checked photo through BackGroundWork GNO, as submitorder.aspx does; answers orderno, payno.</summary>
     static async Task<string[]> PlaceOrder(Site site, string pid, int prints = 1, string total = "13")
     {
+        Site.AddPhoto(pid);
         site.Cookie("pidlist", pid);
         site.Cookie("numlist" + pid, prints.ToString());
         string answer = await site.Get(BGW, "type", "GNO", "paysign", "collection", "info", "1#" + site.Email + "#" + total + "#备注");
@@ -40,7 +41,6 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
-        Site.AddPhoto(pid);
         string[] o = await PlaceOrder(site, pid, 2);
         Assert.Equal(Site.Md5(o[0] + "WEB_SIDE_KEY"), o[2]);
         Assert.Equal("0", Site.Scalar("select order_status from x_kddd where order_number=@p0 and pay_number=@p1 and user_id=@p2", o[0], o[1], site.Uid));
@@ -56,7 +56,6 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string pid = Site.Pid(), other = Site.Pid();
-        Site.AddPhoto(pid);
         Site.AddPhoto(other);
         Assert.Equal("2:没有订单信息", await site.Get(BGW, "type", "LOADORDERLIST", "loadsign", "01"));
         string[] o = await PlaceOrder(site, pid);
@@ -83,7 +82,6 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
-        Site.AddPhoto(pid);
         string[] o = await PlaceOrder(site, pid, 3, "18");
         string[] detail = (await site.Get(BGW, "type", "LOADORDERDETAIL", "orderno", o[0])).Split("@@");
         Assert.Equal("1:18", detail[0]);
@@ -98,7 +96,6 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
-        Site.AddPhoto(pid);
         string[] o = await PlaceOrder(site, pid);
         Assert.Equal("0:订单已生效，不能删除", await site.Get(BGW, "type", "DELETEORDER", "orderno", o[0]));
         Assert.Equal("1:" + o[0], await site.Get(BGW, "type", "QXDD", "orderno", o[0]));
@@ -116,7 +113,6 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
-        Site.AddPhoto(pid);
         string[] o = await PlaceOrder(site, pid, 1, "13");
         Assert.Equal("1:" + string.Join("#", o[0], o[1], Site.Md5(o[0] + "WEB_SIDE_KEY")), await site.Get(BGW, "type", "ORDERLISTPAY", "orderno", o[0]));
         Assert.Equal("2:未付款", await site.Get(BGW, "type", "FKQR", "orderno", o[0]));

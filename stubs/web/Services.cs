@@ -7,27 +7,17 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using System.Web.Services;
 using System.Xml;
 using MySqlConnector;
+using SolaUtils;
 
 namespace Stubs
 {
     internal static class Common
     {
-        public static string Md5(string text)
-        {
-            using (MD5 md5 = MD5.Create())
-            {
-                StringBuilder sb = new StringBuilder();
-                foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("X2"));
-                return sb.ToString();
-            }
-        }
-
         public static void Deliver(string to, string title, string body)
         {
             string dir = HttpContext.Current.Server.MapPath(ConfigurationManager.AppSettings["Outbox"]);
@@ -83,7 +73,7 @@ namespace Stubs
                 string type = Common.Text(req, "//head/type");
                 if (type != "GenerateOrder")
                     return Common.Answer("0", "不支持的请求类型：" + type, "");
-                if (Common.Text(req, "//head/info") != Common.Md5(type + ConfigurationManager.AppSettings["VerifyCodeKey"] + Common.Text(req, "//body/checkcode")))
+                if (Common.Text(req, "//head/info") != StringUtils.MD5Encode(type + ConfigurationManager.AppSettings["VerifyCodeKey"] + Common.Text(req, "//body/checkcode")))
                     return Common.Answer("0", "校验码错误", "");
                 XmlNodeList pictures = req.SelectNodes("//body/picturelist/picture");
                 if (pictures.Count == 0)
@@ -181,8 +171,8 @@ namespace Stubs
             if (Common.Text(req, "//head/type") != "SetPayStatus")
                 return Common.Answer("0", "不支持的请求类型", "");
             string key = ConfigurationManager.AppSettings["WsAuthKey"] + DateTime.Now.ToString("yyyyMMdd");
-            if (Common.Text(req, "//head/sign") != Common.Md5(key + Common.Text(req, "//head/user"))
-                || Common.Text(req, "//body/sign") != Common.Md5(key + Common.Text(req, "//body/id")))
+            if (Common.Text(req, "//head/sign") != StringUtils.MD5Encode(key + Common.Text(req, "//head/user"))
+                || Common.Text(req, "//body/sign") != StringUtils.MD5Encode(key + Common.Text(req, "//body/id")))
                 return Common.Answer("0", "签名错误", "");
             return Common.Answer("1", "设置成功", "<id>" + Common.Text(req, "//body/id") + "</id><tag>" + Common.Text(req, "//body/tag") + "</tag>");
         }
