@@ -47,11 +47,17 @@ if ! mysql -e "use xfdb" 2>/dev/null; then
   mysql xfbudb < db/schema.sql
 fi
 
-# The stand-in services and the site under Mono's FastCGI server, behind nginx.
-pkill -f "build/run/nginx.conf" || true
-pkill -f fastcgi-mono-server4 || true
-sleep 1
+# The stand-in services and the site under Mono's FastCGI server, behind nginx. Each server's process id
+# is kept in build/run/*.pid, and only those processes are stopped before starting again.
+stop() {
+  for f in "$RUN"/*.pid; do
+    pid=$(cat "$f" 2>/dev/null) && grep -qsaF "$ROOT" "/proc/$pid/cmdline" && { kill "$pid" || true; }
+    rm -f "$f"
+  done
+}
 mkdir -p "$RUN/tmp" "$RUN/E:"   # Callback.aspx writes E:\1.txt, which Mono maps to ./E:/1.txt
+stop
+sleep 1
 cat > "$RUN/nginx.conf" <<CONF
 worker_processes 1;
 pid $RUN/nginx.pid;
@@ -70,7 +76,9 @@ CONF
 export MONO_IOMAP=all LD_LIBRARY_PATH=$ROOT/src/bin
 cd "$RUN"
 fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:9000 > "$RUN/site.log" 2>&1 &
+echo $! > "$RUN/site.pid"
 fastcgi-mono-server4 /applications=/:"$ROOT/stubs/web" /socket=tcp:127.0.0.1:9001 > "$RUN/stubs.log" 2>&1 &
+echo $! > "$RUN/stubs.pid"
 nginx -c "$RUN/nginx.conf"
 cd "$ROOT"
 for url in http://127.0.0.1:8080/BackGroundWork.aspx http://127.0.0.1:8081/resources/configfiles/expfee.xml; do
@@ -79,7 +87,7 @@ done
 echo "serving http://127.0.0.1:8080/ (stand-ins on http://127.0.0.1:8081/)"
 
 if [ "$mode" = test ]; then
-  trap 'pkill -f "build/run/nginx.conf"; pkill -f fastcgi-mono-server4' EXIT
+  trap stop EXIT
   dotnet test tests/XF.Tests.csproj -nologo
 else
   wait

@@ -32,7 +32,7 @@ namespace XF_Web_Concise
 
                 // An empty value or a vcode that does not match the MD5 of pid plus the key ends
                 // the request with an empty response.
-                if (pid == "" || vcode == "" || vcode.ToUpper() != StringUtils.MD5Encode(pid + "PRINT_TEMPLATE_KEY_PLACEHOLDER")) {
+                if (pid == "" || vcode == "" || vcode.ToUpper() != StringUtils.MD5Encode(pid + "PHOTO_RECEIPT_KEY")) {
                     Response.Clear();
                     Response.End();
                 } else {

@@ -83,7 +83,7 @@ namespace XF_Web_Concise
                             Response.Write("<script type='text/javascript'>alert('您尚未登录');window.location='choosecertificate.aspx';</script>");
                             Response.End();
                         }
-                        if (StringUtils.MD5Encode(paramsArray[0] + "YOUR_SIGN_KEY") != paramsArray[1])
+                        if (StringUtils.MD5Encode(paramsArray[0] + "WEB_SIDE_KEY") != paramsArray[1])
                         {
                             Response.Write("<script type='text/javascript'>alert('参数错误');</script>");
                             Response.End();
@@ -97,7 +97,7 @@ namespace XF_Web_Concise
                     }
                     else if (paramsArray.Length == 3)
                     {
-                        if (StringUtils.MD5Encode(paramsArray[0] + "YOUR_SIGN_KEY") != paramsArray[2])
+                        if (StringUtils.MD5Encode(paramsArray[0] + "WEB_SIDE_KEY") != paramsArray[2])
                         {
                             Response.Redirect("~/choosecertificate.aspx");
                             Response.End();
@@ -110,7 +110,7 @@ namespace XF_Web_Concise
                     }
                     else if (paramsArray.Length == 4)
                     {
-                        if (StringUtils.MD5Encode(paramsArray[0] + "YOUR_SIGN_KEY") != paramsArray[2])
+                        if (StringUtils.MD5Encode(paramsArray[0] + "WEB_SIDE_KEY") != paramsArray[2])
                         {
                             Response.Redirect("~/choosecertificate.aspx");
                             Response.End();

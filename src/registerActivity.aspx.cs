@@ -12,7 +12,7 @@ namespace XF_Web_Concise
 {
     public partial class registerActivity : System.Web.UI.Page
     {
-        private const string verifyKey = "REPLACE_WITH_REGISTER_VERIFY_KEY";
+        private const string verifyKey = "VERIFY_KEY_PLACEHOLDER";
         private const string resultKey = "result@token.verifyfail";
 
         protected void Page_Load(object sender, EventArgs e)

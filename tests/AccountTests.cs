@@ -31,7 +31,8 @@ public class AccountTests
         Assert.Equal("0:发送邮件失败！数据校验失败", await site.Get(RR, "type", "CFYJ", "token", "BAD", "uid", uid, "account", email));
         Assert.StartsWith("1:", await site.Get(RR, "type", "CFJHYJ", "verify", Site.Md5(uid + Site.RespondKey), "uid", uid));
 
-        string activation = await site.Get("registerActivity.aspx", "uid", uid, "token", Site.Md5(uid + "REPLACE_WITH_REGISTER_VERIFY_KEY" + Site.Today));
+        string link = System.Text.RegularExpressions.Regex.Match(Site.Outbox(email), "href='([^']+)'").Groups[1].Value;
+        string activation = await site.Http.GetStringAsync(link);   // the mailed activation link
         Assert.Contains("&error=" + Site.Md5("0result@token.verifyfail"), activation);
         Assert.Equal("1", Site.Scalar("select status from e_user where user_id=@p0", uid));
         Assert.Contains("帐号激活成功", await site.Get("registerActivity.aspx", "uid", uid, "error", Site.Md5("0result@token.verifyfail")));

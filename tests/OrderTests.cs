@@ -141,20 +141,20 @@ public class OrderTests
     {
         var site = await Site.LoggedIn();
         string[] o = await PlaceOrder(site, Site.Pid(), 1, "13");
-        string sign = Site.Md5(o[0] + "YOUR_SIGN_KEY");
+        string gno = string.Join("#", o);   // GNO's answer, as submitorder.aspx opens it
         Site.Exec("update e_user set fee=50 where user_id=@p0", site.Uid);
-        string wallet = await site.Get("payorder.aspx", "orderno", o[0] + "#" + o[1] + "#" + sign);
+        string wallet = await site.Get("payorder.aspx", "orderno", gno);
         Assert.Contains("<span id=\"totalFee\">13</span>", wallet);
         Assert.Contains("<span id=\"userFee\">50</span>", wallet);
         Assert.DoesNotContain("pay_c_info", wallet);
-        Assert.Contains("<span id=\"totalFee\">13</span>", await site.Get("payorder.aspx", "orderno", o[0] + "#" + o[1] + "#" + sign + "#3"));
+        Assert.Contains("<span id=\"totalFee\">13</span>", await site.Get("payorder.aspx", "orderno", gno + "#3"));
         Assert.EndsWith("choosecertificate.aspx", (await site.Response("payorder.aspx", "orderno", o[0] + "#" + o[1] + "#BAD")).Headers.Location.ToString());
 
-        string recharge = (await site.Get(BGW, "type", "RECHARGE", "fee", "30")).Substring(2).Split('#')[0];
-        string re = await site.Get("payorder.aspx", "orderno", recharge + "#" + Site.Md5(recharge + "YOUR_SIGN_KEY"));
+        string recharge = (await site.Get(BGW, "type", "RECHARGE", "fee", "30")).Substring(2);   // RECHARGE's answer, as recharge.aspx opens it
+        string re = await site.Get("payorder.aspx", "orderno", recharge);
         Assert.Contains("<span id=\"totalFee\">30</span>", re);
         Assert.DoesNotContain("pay_o_info", re);
-        var guest = await new Site().Response("payorder.aspx", "orderno", recharge + "#" + Site.Md5(recharge + "YOUR_SIGN_KEY"));
+        var guest = await new Site().Response("payorder.aspx", "orderno", recharge);
         Assert.EndsWith("choosecertificate.aspx", guest.Headers.Location.ToString());   // 您尚未登录
 
         string two = await site.Get("payorder.aspx", "orderno", o[0] + "@" + "P1");

@@ -45,6 +45,8 @@ public class PhotoTests
         Assert.Equal("1:" + pid, a[0]);
         Assert.Contains("证件类型：居民身份证", a[3]);
         Assert.Contains("回执有效期：至:" + DateTime.Today.AddDays(365).ToString("yyyy-MM-dd"), a[3]);
+        Assert.Contains(Site.Stubs + "showtemplate.aspx?pid=" + pid, await site.Get(a[4]));   // its print template link
+        Assert.Equal("", await site.Get("PrintTemplate.aspx", "pid", pid, "vcode", "X"));
         Assert.Equal("0:您输入的查询密码不正确", await site.Get(BGW, "type", "SEARCH", "pid", pid, "pwd", "999999x"));
         Assert.Equal("0:没有该图像号的数据", await site.Get(BGW, "type", "SEARCH", "pid", Site.Pid(), "pwd", "1"));
     }
@@ -141,9 +143,5 @@ public class PhotoTests
         Site.AddPhoto(yn);
         Site.Exec("insert into u_sfzh(picture_id,sfzh) values(@p0,'E530102199001011234')", yn);
         Assert.Contains("身份证明号码：530102199001011234", await site.Get("HZ/huizhi_crjyn.aspx", "pid", yn, "pcode", Site.Md5(yn + "PID_CODE_KEY_PLACEHOLDER")));
-
-        string template = await site.Get("PrintTemplate.aspx", "pid", pid, "vcode", Site.Md5(pid + "PRINT_TEMPLATE_KEY_PLACEHOLDER"));
-        Assert.Contains(Site.Stubs + "showtemplate.aspx?pid=" + pid, template);
-        Assert.Equal("", await site.Get("PrintTemplate.aspx", "pid", pid, "vcode", "X"));
     }
 }
