@@ -15,12 +15,6 @@
 <p>备注 <input id="soRemarks" /></p>
 <button onclick="submitOrder()">提交订单</button> <span id="soMsg"></span>
 <script>
-function Comfirm() { }
-function OtherGroupCheck(seq) {
-    ['receiver', 'phone', 'province', 'address', 'postcode'].forEach(function (f, i) {
-        document.getElementById(['soReceiver', 'soPhone', 'soArea', 'soAddress', 'soPostcode'][i]).value = document.getElementById(f + 'Span' + seq).innerText;
-    });
-}
 function placeOrder() {
     var info = '<%= formtype %>' == 'email' ? ['1', val('soEmail'), '<%= totalFee %>', val('soRemarks')]
         : ['2', val('soReceiver'), val('soPhone'), val('soArea'), val('soAddress'), val('soREmail'), '<%= totalFee %>', val('soRemarks'), val('soPostcode'), '<%= expFee %>'];

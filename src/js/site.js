@@ -30,3 +30,49 @@ function PayOrder(o) {
 function PayOrderQuestion(o) { PayOrder(o); }
 function CancelOrder(o) { call('BackGroundWork', { type: 'QXDD', orderno: o }, function (r) { alert(message(r)); reload(); }); }
 function DelOrder(o) { call('BackGroundWork', { type: 'DELETEORDER', orderno: o }, function (r) { alert(message(r)); reload(); }); }
+// The photos of an order live in cookies (PrivateFun.LoadPicCookies): piduploadlist (the photos shown on
+// resultveiwing.aspx), pidlist (the photos chosen for the order), both comma-separated picture ids, and
+// numlist<pid> (the number of prints).
+function getCookie(name) { var m = document.cookie.match(new RegExp('(?:^|; )' + name + '=([^;]*)')); return m ? decodeURIComponent(m[1]) : ''; }
+function setCookie(name, value) { document.cookie = name + '=' + encodeURIComponent(value) + '; path=/'; }
+function pidList(name) { return getCookie(name) ? getCookie(name).split(',') : []; }
+function addPid(name, pid) { var l = pidList(name); if (l.indexOf(pid) < 0) l.push(pid); setCookie(name, l.join(',')); }
+function removePid(name, pid) { setCookie(name, pidList(name).filter(function (p) { return p != pid; }).join(',')); }
+function prints(pid) { return parseInt(getCookie('numlist' + pid), 10) || 0; }
+// The rows of resultveiwing.aspx and submitorder.aspx.
+function SelectGoods(pid) { (document.getElementById(pid + 's_com').checked ? addPid : removePid)('pidlist', pid); }
+function PrintChecked(box, pid) {
+    if (pid === undefined) { pid = box; box = document.getElementById('cb' + pid); }
+    if (box.checked) setCookie('numlist' + pid, 1); else document.cookie = 'numlist' + pid + '=; path=/; max-age=0';
+    reload();
+}
+function AddNum(pid) { setCookie('numlist' + pid, prints(pid) + 1); reload(); }
+function ReduceNum(pid) { setCookie('numlist' + pid, Math.max(prints(pid) - 1, 0)); reload(); }
+function DelOrderInfo(pid) { removePid('piduploadlist', pid); removePid('pidlist', pid); reload(); }
+function showPictureView(pid, vcode, type) {
+    window.open(interfacePath + (type == 'hz' ? 'huizhithumbnail.aspx' : 'showtemplate.aspx') + '?pid=' + pid + '&vcode=' + vcode + '&width=750&height=500');
+}
+function showPicTip(pid, el) {
+    var tip = document.getElementById('picTip') || document.body.appendChild(document.createElement('img')), r = el.getBoundingClientRect();
+    tip.id = 'picTip'; tip.alt = pid; tip.src = el.getAttribute('url');
+    tip.style.cssText = 'position:absolute;left:' + (r.right + scrollX + 10) + 'px;top:' + (r.top + scrollY) + 'px';
+}
+function hidePicTip() { var tip = document.getElementById('picTip'); if (tip) tip.style.display = 'none'; }
+// The order tables of BackGroundWork LOADORDERLIST and LOADORDERDETAIL: each photo's box has the id <pid>cb.
+function CheckAll() { var all = document.getElementById('c_all').checked; document.querySelectorAll('input[id$="cb"]').forEach(function (b) { b.checked = all; }); }
+function BatchPrint() {
+    var pids = [];
+    document.querySelectorAll('input[id$="cb"]:checked').forEach(function (b) { pids.push(b.id.slice(0, -2)); });
+    if (pids.length == 0) { alert('请选择要冲印的相片'); return; }
+    setCookie('pidlist', pids.join(','));
+    location = 'confirmorder.aspx?paysign=only_print';
+}
+function PayDealingFee(orderno, pid) { location = 'payorder.aspx?orderno=' + encodeURIComponent(orderno + '@' + pid); }
+function showhuizhi(url) { window.open(url); }
+// The other addresses of BackGroundWork CHOOSEOTHERAD, shown on submitorder.aspx: a choice fills in its form.
+function OtherGroupCheck(seq) {
+    ['receiver', 'phone', 'province', 'address', 'postcode'].forEach(function (f, i) {
+        document.getElementById(['soReceiver', 'soPhone', 'soArea', 'soAddress', 'soPostcode'][i]).value = document.getElementById(f + 'Span' + seq).innerText;
+    });
+}
+function Comfirm() { show('otherAd', ''); }
