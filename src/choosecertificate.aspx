@@ -11,6 +11,6 @@
 <button onclick="call('BackGroundWork', { type: 'SEARCH', pid: val('sPid'), pwd: val('sPwd') }, function (r) { var a = message(r).split('#'); show('qMsg', r.charAt(0) == '1' ? a[3] + '<a href=\'' + a[4] + '\'>冲印模板</a> <a href=\'' + a[5] + '\'>打印回执</a>' : message(r)); })">查询</button></p>
 <div id="qMsg"></div>
 <script>
-function photoFound(pid) { addPid('piduploadlist', pid); addPid('pidlist', pid); location = 'resultveiwing.aspx?pid=' + encodeURIComponent(pid); }
+function photoFound(pid) { addToCookie('piduploadlist', pid); addToCookie('pidlist', pid); location = 'resultveiwing.aspx?pid=' + encodeURIComponent(pid); }
 </script>
 </asp:Content>

@@ -10,7 +10,7 @@
 <a href="javascript:call('BackGroundWork', { type: 'ADDTOORDERLIST', pid: '<%= HttpUtility.JavaScriptStringEncode(pid) %>' }, answer('rvMsg'))">加入订单列表</a> <span id="rvMsg"></span></p>
 <script>
 var interfacePath = '<%= HttpUtility.JavaScriptStringEncode(interfacePath) %>';
-document.querySelectorAll('.goodscheckbox').forEach(function (b) { b.checked = pidList('pidlist').indexOf(b.id.slice(0, -5)) >= 0; });
+document.querySelectorAll('.goodscheckbox').forEach(function (b) { b.checked = cookieList('pidlist').indexOf(b.id.slice(0, -5)) >= 0; });
 call('BackGroundWork', { type: 'JCJG', pid: '<%= HttpUtility.JavaScriptStringEncode(pid) %>' }, answer('checkResult'));
 call('BackGroundWork', { type: 'RECEIPTCHECK', pidlist: '<%= HttpUtility.JavaScriptStringEncode(pid) %>' }, answer('receipt'));
 </script>

@@ -21,8 +21,7 @@ function placeOrder() {
     call('BackGroundWork', { type: 'GNO', info: info.join('#'), paysign: '<%= paysign %>' }, function (r) {
         if (r.charAt(0) != '1') { show('soMsg', message(r)); return; }
         var orderno = message(r).split('#')[0];
-        var list = document.cookie.match(/(?:^|; )o_list=([^;]*)/);
-        document.cookie = 'o_list=' + (list ? list[1] + '%2C' : '') + encodeURIComponent(orderno);
+        addToCookie('o_list', orderno);
         call('BackGroundWork', { type: 'SUBMITORDEROK', orderno: orderno }, function () { location = 'payorder.aspx?orderno=' + encodeURIComponent(message(r)); });
     });
 }

@@ -30,17 +30,17 @@ function PayOrder(o) {
 function PayOrderQuestion(o) { PayOrder(o); }
 function CancelOrder(o) { call('BackGroundWork', { type: 'QXDD', orderno: o }, function (r) { alert(message(r)); reload(); }); }
 function DelOrder(o) { call('BackGroundWork', { type: 'DELETEORDER', orderno: o }, function (r) { alert(message(r)); reload(); }); }
-// The photos of an order live in cookies (PrivateFun.LoadPicCookies): piduploadlist (the photos shown on
-// resultveiwing.aspx), pidlist (the photos chosen for the order), both comma-separated picture ids, and
-// numlist<pid> (the number of prints).
+// Lists in cookies are comma-separated and URL-encoded, as the site reads them: the guest's orders o_list, and
+// the photos of an order (PrivateFun.LoadPicCookies): piduploadlist (the photos shown on resultveiwing.aspx),
+// pidlist (the photos chosen for the order), and numlist<pid> (the number of prints).
 function getCookie(name) { var m = document.cookie.match(new RegExp('(?:^|; )' + name + '=([^;]*)')); return m ? decodeURIComponent(m[1]) : ''; }
 function setCookie(name, value) { document.cookie = name + '=' + encodeURIComponent(value) + '; path=/'; }
-function pidList(name) { return getCookie(name) ? getCookie(name).split(',') : []; }
-function addPid(name, pid) { var l = pidList(name); if (l.indexOf(pid) < 0) l.push(pid); setCookie(name, l.join(',')); }
-function removePid(name, pid) { setCookie(name, pidList(name).filter(function (p) { return p != pid; }).join(',')); }
+function cookieList(name) { return getCookie(name) ? getCookie(name).split(',') : []; }
+function addToCookie(name, item) { var l = cookieList(name); if (l.indexOf(item) < 0) l.push(item); setCookie(name, l.join(',')); }
+function removeFromCookie(name, item) { setCookie(name, cookieList(name).filter(function (p) { return p != item; }).join(',')); }
 function prints(pid) { return parseInt(getCookie('numlist' + pid), 10) || 0; }
 // The rows of resultveiwing.aspx and submitorder.aspx.
-function SelectGoods(pid) { (document.getElementById(pid + 's_com').checked ? addPid : removePid)('pidlist', pid); }
+function SelectGoods(pid) { (document.getElementById(pid + 's_com').checked ? addToCookie : removeFromCookie)('pidlist', pid); }
 function PrintChecked(box, pid) {
     if (pid === undefined) { pid = box; box = document.getElementById('cb' + pid); }
     if (box.checked) setCookie('numlist' + pid, 1); else document.cookie = 'numlist' + pid + '=; path=/; max-age=0';
@@ -48,7 +48,7 @@ function PrintChecked(box, pid) {
 }
 function AddNum(pid) { setCookie('numlist' + pid, prints(pid) + 1); reload(); }
 function ReduceNum(pid) { setCookie('numlist' + pid, Math.max(prints(pid) - 1, 0)); reload(); }
-function DelOrderInfo(pid) { removePid('piduploadlist', pid); removePid('pidlist', pid); reload(); }
+function DelOrderInfo(pid) { removeFromCookie('piduploadlist', pid); removeFromCookie('pidlist', pid); reload(); }
 function showPictureView(pid, vcode, type) {
     window.open(interfacePath + (type == 'hz' ? 'huizhithumbnail.aspx' : 'showtemplate.aspx') + '?pid=' + pid + '&vcode=' + vcode + '&width=750&height=500');
 }
