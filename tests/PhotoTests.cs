@@ -39,13 +39,15 @@ public class PhotoTests
     public async Task Search_AcceptsThePicturePassword()
     {
         var site = new Site();
-        string pid = Site.Pid();
-        Site.AddPhoto(pid);
+        string pid = Site.Pid(), unit = "unit" + Site.Next();
+        Site.Exec("insert into u_user(user_id,tel_num,unit_name) values(@p0,'020-1','采集点')", unit);
+        Site.AddPhoto(pid, user: unit);
         string[] a = (await site.Get(BGW, "type", "SEARCH", "pid", pid, "pwd", PicturePwd(pid))).Split('#');
         Assert.Equal("1:" + pid, a[0]);
         Assert.Contains("证件类型：居民身份证", a[3]);
         Assert.Contains("回执有效期：至:" + DateTime.Today.AddDays(365).ToString("yyyy-MM-dd"), a[3]);
         Assert.Contains(Site.Stubs + "showtemplate.aspx?pid=" + pid, await site.Get(a[4]));   // its print template link
+        Assert.Equal("image/png", (await site.Http.GetAsync(a[5])).Content.Headers.ContentType.MediaType);   // its 打印回执 link
         Assert.Equal("", await site.Get("PrintTemplate.aspx", "pid", pid, "vcode", "X"));
         Assert.Equal("0:您输入的查询密码不正确", await site.Get(BGW, "type", "SEARCH", "pid", pid, "pwd", "999999x"));
         Assert.Equal("0:没有该图像号的数据", await site.Get(BGW, "type", "SEARCH", "pid", Site.Pid(), "pwd", "1"));

@@ -8,7 +8,10 @@ function call(handler, params, done) {
     x.send();
 }
 function val(id) { return document.getElementById(id).value; }
-function show(id, html) { document.getElementById(id).innerHTML = html; }
+// The order tables keep a picture's address in its img's url, for the script to load.
+function loadPictures(el) { el.querySelectorAll('img[url]').forEach(function (i) { if (!i.getAttribute('src')) i.src = i.getAttribute('url'); }); }
+function show(id, html) { var el = document.getElementById(id); el.innerHTML = html; loadPictures(el); }
+document.addEventListener('DOMContentLoaded', function () { loadPictures(document); });
 function message(r) { return r.substring(r.indexOf(':') + 1); }
 function answer(id) { return function (r) { show(id, message(r)); }; }
 function hash(id) { return md5(val(id)).toUpperCase(); }

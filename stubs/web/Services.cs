@@ -1,12 +1,14 @@
 // Stand-ins for the company's services that are not on this machine, served over SOAP
 // (namespace http://tempuri.org/): the interface service torlatec_ws (GenerateOrder), the mail
 // service sendemail_ws, the SMS service WSIF and the photo service Entrance (SetPayStatus); and
-// the Alipay gateway's notify check. Mail and text messages are delivered into the outbox folder
-// (setting Outbox), one file a message.
+// the Alipay gateway's notify check; and the interface site's picture pages. Mail and text messages
+// are delivered into the outbox folder (setting Outbox), one file a message.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Text;
 using System.Web;
 using System.Web.Services;
@@ -197,6 +199,39 @@ namespace Stubs
                     registered.Add(id);
                 context.Response.Write(id != null ? "ok" : registered.Contains(context.Request["notify_id"] ?? "") ? "true" : "false");
             }
+        }
+    }
+
+    /// <summary>
+    /// The interface site's picture pages (showphoto.aspx, showtemplate.aspx, …): each checks the link's code, the MD5
+    /// of the picture id and one of the keys the site signs these links with (setting PhotoKeys), and answers the
+    /// picture that the site's own page draws (setting SitePath) at the link's width and height. A wrong code gets none.
+    /// </summary>
+    public class InterfacePicture : System.Web.UI.Page
+    {
+        /// <param name="code">the query field that holds the link's code</param>
+        /// <param name="page">the site's page that draws the picture</param>
+        /// <param name="pcodeKey">the setting that holds the key of the site page's own pcode, for a download</param>
+        protected void HandOn(string code, string page, string pcodeKey)
+        {
+            string pid = Request["pid"] ?? "";
+            if (!ConfigurationManager.AppSettings["PhotoKeys"].Split(',').Any(k => StringUtils.MD5Encode(pid + k) == (Request[code] ?? "").ToUpper()))
+            {
+                Response.StatusCode = 403;
+                Response.End();
+            }
+            string url = ConfigurationManager.AppSettings["SitePath"] + page + (page.Contains("?") ? "&" : "?") + "pid=" + HttpUtility.UrlEncode(pid)
+                + "&w=" + HttpUtility.UrlEncode(Request["width"]) + "&h=" + HttpUtility.UrlEncode(Request["height"])
+                + (pcodeKey == null ? "" : "&pcode=" + StringUtils.MD5Encode(pid + ConfigurationManager.AppSettings[pcodeKey]));
+            using (WebClient site = new WebClient())
+            {
+                byte[] picture = site.DownloadData(url);
+                Response.ContentType = site.ResponseHeaders["Content-Type"];
+                if (pcodeKey != null && site.ResponseHeaders["Content-Disposition"] != null)
+                    Response.AppendHeader("Content-Disposition", site.ResponseHeaders["Content-Disposition"]);
+                Response.BinaryWrite(picture);
+            }
+            Response.End();
         }
     }
 }
