@@ -274,9 +274,9 @@ namespace XF_Web_Concise
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
 
                 string payNo = "";
-                sql = "select actual_money as 金额,pay_number as 支付单号 from x_kddd where order_number='" + SqlEscape(orderno) + "'";
+                sql = "select actual_money as 金额,pay_number as 支付单号,user_id from x_kddd where order_number='" + SqlEscape(orderno) + "'";
                 dt = db.RunSqlGetDataTable(sql);
-                if (!(dt.Rows.Count > 0))
+                if (!(dt.Rows.Count > 0) || dt.Rows[0]["user_id"].ToString() != userID)//只能支付自己的订单
                 {
                     result = "0:订单信息读取失败";
                     return;
@@ -284,7 +284,7 @@ namespace XF_Web_Concise
 
                 if (dt.Rows[0]["支付单号"].ToString() != "")
                 {
-                    payNo = orderno + "#" + dt.Rows[0]["支付单号"].ToString() + "#" + StringUtils.MD5Encode(orderno + "WEB_SIDE_KEY");
+                    payNo = orderno + "#" + dt.Rows[0]["支付单号"].ToString() + "#" + StringUtils.MD5Encode(orderno + dt.Rows[0]["支付单号"].ToString() + "WEB_SIDE_KEY");
                 }
                 else
                 {
@@ -311,7 +311,7 @@ namespace XF_Web_Concise
                     sql = "update x_kddd set pay_number='" + payNoStr + "' where order_number='" + SqlEscape(orderno) + "'";
                     db.RunSql(sql);
 
-                    payNo = orderno + "#" + payNoStr + "#" + StringUtils.MD5Encode(orderno + "WEB_SIDE_KEY");
+                    payNo = orderno + "#" + payNoStr + "#" + StringUtils.MD5Encode(orderno + payNoStr + "WEB_SIDE_KEY");
                 }
                 result = "1:" + payNo;//返回订单校验信息
             }
@@ -2259,7 +2259,7 @@ namespace XF_Web_Concise
                 string paynoorderno = xDoc.SelectSingleNode("//body/pay_no").InnerText;
                 if (code == "1")
                 {
-                    result = "1:" + orderno + "#" + paynoorderno + "#" + StringUtils.MD5Encode(orderno + "WEB_SIDE_KEY").ToUpper();
+                    result = "1:" + orderno + "#" + paynoorderno + "#" + StringUtils.MD5Encode(orderno + paynoorderno + "WEB_SIDE_KEY").ToUpper();
                 }
                 else
                     throw new Exception(resmsg);

@@ -11,6 +11,7 @@ namespace XF_Web_Concise
 {
     public partial class Callback : System.Web.UI.Page
     {
+        private static readonly object fileLock = new object();//同时到达的回调依次写文件
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -19,7 +20,7 @@ namespace XF_Web_Concise
                 Request.InputStream.Read(inputdata, 0, inputdata.Length);
                 string stringReceived = Encoding.UTF8.GetString(inputdata);
                 string bz = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +" data:"+ stringReceived;
-                File.WriteAllText(@"E:\1.txt", bz, Encoding.UTF8);
+                lock (fileLock) File.WriteAllText(@"E:\1.txt", bz, Encoding.UTF8);
                 IOUtils.WriteOPLog(IOUtils.LogType.ExecuteLog, bz);
                 Response.Write("success");
             }

@@ -742,10 +742,14 @@ namespace XF_Web_Concise
 
                     #region 订单固化，充值记录更新
                     if (!string.IsNullOrEmpty(uid))
-                        sql = "update e_pay_order set info='" + SqlStr(info) + "', user_id='" + SqlStr(uid) + "',pay_type='" + SqlStr(paytype) + "', ordertimeaccept=sysdate,msg='付款成功',status='1',amountaccept='" + SqlStr(fee) + "',success='0' where orderno='" + SqlStr(orderno) + "'";
+                        sql = "update e_pay_order set info='" + SqlStr(info) + "', user_id='" + SqlStr(uid) + "',pay_type='" + SqlStr(paytype) + "', ordertimeaccept=sysdate,msg='付款成功',status='1',amountaccept='" + SqlStr(fee) + "',success='0' where orderno='" + SqlStr(orderno) + "' and nvl(status,'0')!='1'";
                     else
-                        sql = "update e_pay_order set info='" + SqlStr(info) + "',pay_type='" + SqlStr(paytype) + "', ordertimeaccept=sysdate,msg='付款成功',status='1',amountaccept='" + SqlStr(fee) + "',success='0' where orderno='" + SqlStr(orderno) + "'";
-                    db.RunSql(sql);
+                        sql = "update e_pay_order set info='" + SqlStr(info) + "',pay_type='" + SqlStr(paytype) + "', ordertimeaccept=sysdate,msg='付款成功',status='1',amountaccept='" + SqlStr(fee) + "',success='0' where orderno='" + SqlStr(orderno) + "' and nvl(status,'0')!='1'";
+                    if (db.RunSql(sql) == 0) //同一通知并发到达时，已由另一次调用固化
+                    {
+                        db.RollBack();
+                        return "1:支付成功";
+                    }
                     #endregion
 
                     #region 仅充值操作

@@ -59,9 +59,16 @@ namespace XF_Web_Concise
                     fee = dt.Rows[0][0].ToString();
                     double fee_n = Convert.ToDouble(fee);
                     string user_id = dt.Rows[0][1].ToString();
+                    string session_uid = Session["uid"] != null ? Session["uid"].ToString() : "";
                     if (user_id == "") //优惠卷订单不记录用户，现在改为记录
                     {
-                        user_id = Session["uid"] != null ? Session["uid"].ToString() : "";
+                        user_id = session_uid;
+                    }
+                    if (user_id != session_uid) //只能用自己的余额支付自己的订单
+                    {
+                        jg = "sb";
+                        msg = "订单号不存在";
+                        return;
                     }
                     if (user_id != "")
                     {

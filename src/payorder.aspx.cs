@@ -97,7 +97,7 @@ namespace XF_Web_Concise
                     }
                     else if (paramsArray.Length == 3)
                     {
-                        if (StringUtils.MD5Encode(paramsArray[0] + "WEB_SIDE_KEY") != paramsArray[2])
+                        if (StringUtils.MD5Encode(paramsArray[0] + paramsArray[1] + "WEB_SIDE_KEY") != paramsArray[2])
                         {
                             Response.Redirect("~/choosecertificate.aspx");
                             Response.End();
@@ -110,7 +110,7 @@ namespace XF_Web_Concise
                     }
                     else if (paramsArray.Length == 4)
                     {
-                        if (StringUtils.MD5Encode(paramsArray[0] + "WEB_SIDE_KEY") != paramsArray[2])
+                        if (StringUtils.MD5Encode(paramsArray[0] + paramsArray[1] + "WEB_SIDE_KEY") != paramsArray[2])
                         {
                             Response.Redirect("~/choosecertificate.aspx");
                             Response.End();

@@ -42,7 +42,7 @@ public class OrderTests
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
         string[] o = await PlaceOrder(site, pid, 2);
-        Assert.Equal(Site.Md5(o[0] + "WEB_SIDE_KEY"), o[2]);
+        Assert.Equal(Site.Md5(o[0] + o[1] + "WEB_SIDE_KEY"), o[2]);
         Assert.Equal("0", Site.Scalar("select order_status from x_kddd where order_number=@p0 and pay_number=@p1 and user_id=@p2", o[0], o[1], site.Uid));
         Assert.Equal(2, Site.Scalar("select quantity from x_ddxq where order_number=@p0 and picture_id=@p1 and sertype='01'", o[0], pid));
         Assert.Equal("1:发送成功", await site.Get(BGW, "type", "SUBMITORDEROK", "orderno", o[0]));
@@ -114,12 +114,15 @@ public class OrderTests
         var site = await Site.LoggedIn();
         string pid = Site.Pid();
         string[] o = await PlaceOrder(site, pid, 1, "13");
-        Assert.Equal("1:" + string.Join("#", o[0], o[1], Site.Md5(o[0] + "WEB_SIDE_KEY")), await site.Get(BGW, "type", "ORDERLISTPAY", "orderno", o[0]));
+        Assert.Equal("1:" + string.Join("#", o[0], o[1], Site.Md5(o[0] + o[1] + "WEB_SIDE_KEY")), await site.Get(BGW, "type", "ORDERLISTPAY", "orderno", o[0]));
+        Assert.Equal("0:订单信息读取失败", await (await Site.LoggedIn()).Get(BGW, "type", "ORDERLISTPAY", "orderno", o[0]));
         Assert.Equal("2:未付款", await site.Get(BGW, "type", "FKQR", "orderno", o[0]));
 
         string ddh = o[1] + "#" + o[0];
         Assert.Contains("余额不足", await site.Get("pay_result_ewallet.aspx", "ddh", ddh));
         Site.Exec("update e_user set fee=20, mercode='440100' where user_id=@p0", site.Uid);
+        Assert.Contains("订单号不存在", await new Site().Get("pay_result_ewallet.aspx", "ddh", ddh));   // not from the owner's session
+        Assert.Equal(20.0, Site.Scalar("select fee from e_user where user_id=@p0", site.Uid));
         Assert.Contains("余额支付成功", await site.Get("pay_result_ewallet.aspx", "ddh", ddh));
         Assert.Equal(7.0, Site.Scalar("select fee from e_user where user_id=@p0", site.Uid));
         Assert.Equal("1", Site.Scalar("select order_status from x_kddd where order_number=@p0", o[0]));
@@ -154,6 +157,8 @@ public class OrderTests
         string re = await site.Get("payorder.aspx", "orderno", recharge);
         Assert.Contains("<span id=\"totalFee\">30</span>", re);
         Assert.DoesNotContain("pay_o_info", re);
+        string swapped = o[0] + "#" + recharge.Split('#')[0] + "#" + o[2];   // GNO's sign with another pay number
+        Assert.EndsWith("choosecertificate.aspx", (await site.Response("payorder.aspx", "orderno", swapped)).Headers.Location.ToString());
         var guest = await new Site().Response("payorder.aspx", "orderno", recharge);
         Assert.EndsWith("choosecertificate.aspx", guest.Headers.Location.ToString());   // 您尚未登录
 
@@ -178,7 +183,8 @@ public class OrderTests
         Assert.Equal("0", Site.Scalar("select status from e_pay_order where orderno=@p0", payno));
 
         await site.Http.GetAsync(Site.Stubs + "AlipayGateway.ashx?register=" + notify);
-        Assert.Contains("支付宝支付完成", await site.Get("pay_result_alipay.aspx", query));
+        var together = await Task.WhenAll(Enumerable.Range(0, 8).Select(i => new Site().Get("pay_result_alipay.aspx", query)));   // one notify delivered several times at once
+        Assert.All(together, page => Assert.Contains("支付宝支付完成", page));
         Assert.Equal("1", Site.Scalar("select status from e_pay_order where orderno=@p0", payno));
         Assert.Equal(30.0, Site.Scalar("select fee from e_user where user_id=@p0", site.Uid));
         Assert.Contains("缺少参数", await site.Get("pay_result_alipay.aspx"));
@@ -202,6 +208,9 @@ public class OrderTests
     {
         var answer = await new Site().Http.PostAsync("Callback.aspx", new StringContent("trade=1"));
         Assert.Equal("success", await answer.Content.ReadAsStringAsync());
+        var many = await Task.WhenAll(Enumerable.Range(0, 30).Select(i => new Site().Http.PostAsync("Callback.aspx", new StringContent("many=" + i))));
+        foreach (var one in many) Assert.Equal("success", await one.Content.ReadAsStringAsync());   // callbacks arriving together
+        answer = await new Site().Http.PostAsync("Callback.aspx", new StringContent("trade=1"));
         Assert.EndsWith("data:trade=1", File.ReadAllText(Path.Combine(Site.Root, "build", "run", "E:", "1.txt")));
     }
 

@@ -54,13 +54,14 @@ namespace SolaUtils
     public static class IOUtils
     {
         public enum LogType { ExecuteLog, remote }
+        private static readonly object logLock = new object();
 
-        /// <summary>Appends a dated line to Log/&lt;type&gt;_&lt;yyyyMMdd&gt;.log under the application folder.</summary>
+        /// <summary>Appends a dated line to Log/&lt;type&gt;_&lt;yyyyMMdd&gt;.log under the application folder, one writer at a time.</summary>
         public static void WriteOPLog(LogType type, string message)
         {
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
             Directory.CreateDirectory(dir);
-            File.AppendAllText(Path.Combine(dir, type + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log"),
+            lock (logLock) File.AppendAllText(Path.Combine(dir, type + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log"),
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine, Encoding.UTF8);
         }
     }
