@@ -1078,8 +1078,13 @@ namespace XF_Web_Concise
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 xpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                sql = "select (case when  order_status ='1' or order_status ='5' or order_status ='6' then 'ok' else 'fail' end) as 订单状态,ismail as 是否邮寄,(case when mailfee is null then 0 else mailfee end) as 邮寄费,to_area as 地区,(case when actual_money is null then 0 else actual_money end) as 总额 from x_kddd where order_number='" + SqlEscape(orderno) + "'";
+                sql = "select (case when  order_status ='1' or order_status ='5' or order_status ='6' then 'ok' else 'fail' end) as 订单状态,ismail as 是否邮寄,(case when mailfee is null then 0 else mailfee end) as 邮寄费,to_area as 地区,(case when actual_money is null then 0 else actual_money end) as 总额,user_id from x_kddd where order_number='" + SqlEscape(orderno) + "'";
                 dt = db.RunSqlGetDataTable(sql);
+                if (dt.Rows.Count <= 0 || dt.Rows[0]["user_id"].ToString() != userID)//只能查看自己的订单
+                {
+                    result = "0:没有订单信息";
+                    return;
+                }
 
                 string statusStr = dt.Rows[0]["订单状态"].ToString();//订单状态
 
@@ -1387,9 +1392,9 @@ namespace XF_Web_Concise
             try
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                sql = "select order_status from x_kddd where order_number='" + SqlEscape(orderno) + "'";
+                sql = "select order_status,user_id from x_kddd where order_number='" + SqlEscape(orderno) + "'";
                 dt = db.RunSqlGetDataTable(sql);
-                if (dt.Rows.Count <= 0)
+                if (dt.Rows.Count <= 0 || dt.Rows[0]["user_id"].ToString() != userID)//只能取消自己的订单
                 {
                     result = "0:订单号不存在";
                     return;
@@ -1426,9 +1431,9 @@ namespace XF_Web_Concise
             try
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                sql = "select order_status,pay_number from x_kddd where order_number='" + SqlEscape(orderno) + "'";
+                sql = "select order_status,pay_number,user_id from x_kddd where order_number='" + SqlEscape(orderno) + "'";
                 dt = db.RunSqlGetDataTable(sql);
-                if (dt.Rows.Count <= 0)
+                if (dt.Rows.Count <= 0 || dt.Rows[0]["user_id"].ToString() != userID)//只能删除自己的订单
                 {
                     result = "0:订单号不存在";
                     return;

@@ -55,7 +55,7 @@ namespace XF_Web_Concise
                 // 获取该订单信息
                 sql = "select receiver as 收件人,phone as 手机,to_area as 地区,to_address as 地址," +
                     "email as 邮件,ismail as 是否邮寄,to_char(order_time,'yyyy-mm-dd hh24:mi:ss') as 下单时间,order_status as 订单状态," +
-                    "pay_number as 支付单号,remarks as 说明,express_number as 快递单号,express_company as 快递公司,pay_type as 支付类型 from x_kddd " +
+                    "pay_number as 支付单号,remarks as 说明,express_number as 快递单号,express_company as 快递公司,pay_type as 支付类型,user_id from x_kddd " +
                     "where order_number='" + safeOrderNo + "'";
                 if (Session["uid"] != null)
                 {
@@ -66,7 +66,7 @@ namespace XF_Web_Concise
                 }
 
                 data_tbl = ora_db.RunSqlGetDataTable(sql);
-                if (data_tbl.Rows.Count <= 0)
+                if (data_tbl.Rows.Count <= 0 || Session["uid"] == null && data_tbl.Rows[0]["user_id"].ToString() != "")//未登录只能查看未登录时下的订单
                 {
                     Response.Write("<script type='text/javascript'>alert('没有该订单信息');window.location='myorder.aspx';</script>");
                     Response.End();
@@ -104,7 +104,7 @@ namespace XF_Web_Concise
                     // 设置时间显示
                     string submittime = data_tbl.Rows[0]["下单时间"].ToString().Substring(0, 10);
                     string submittimesec = data_tbl.Rows[0]["下单时间"].ToString().Substring(11, 8);
-                    if (paytime_tbl.Rows.Count > 0 && paytime_tbl.Rows[0]["支付时间"] != null && data_tbl.Rows[0]["支付类型"].ToString() != "2")
+                    if (paytime_tbl.Rows.Count > 0 && paytime_tbl.Rows[0]["支付时间"].ToString() != "" && data_tbl.Rows[0]["支付类型"].ToString() != "2")
                     {
                         submittime = paytime_tbl.Rows[0]["支付时间"].ToString().Substring(0, 10);
                         submittimesec = paytime_tbl.Rows[0]["支付时间"].ToString().Substring(11, 8);
@@ -144,6 +144,10 @@ namespace XF_Web_Concise
                     }
                 }
                 receiveHTML = string.Join("，", (string[])list.ToArray(typeof(string)));
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;//Response.End
             }
             catch (Exception x)
             {

@@ -89,6 +89,9 @@ public class OrderTests
         Assert.Contains("<td>8</td><td>15</td><td>3</td><td>23</td>", detail[2]);   // 8 + 3 prints * 5, no free print in this order
         Assert.Contains("<span id=\"email\">" + site.Email + "</span>", await site.Get("orderdetails.aspx", "orderno", o[0]));
         Assert.Contains("没有该订单信息", await site.Get("orderdetails.aspx", "orderno", "DG0"));
+        Assert.Equal("0:没有订单信息", await (await Site.LoggedIn()).Get(BGW, "type", "LOADORDERDETAIL", "orderno", o[0]));   // another user's order
+        Assert.Equal("0:没有订单信息", await new Site().Get(BGW, "type", "LOADORDERDETAIL", "orderno", o[0]));
+        Assert.Contains("没有该订单信息", await new Site().Get("orderdetails.aspx", "orderno", o[0]));
     }
 
     [Fact]
@@ -98,7 +101,11 @@ public class OrderTests
         string pid = Site.Pid();
         string[] o = await PlaceOrder(site, pid);
         Assert.Equal("0:订单已生效，不能删除", await site.Get(BGW, "type", "DELETEORDER", "orderno", o[0]));
+        var other = await Site.LoggedIn();
+        Assert.Equal("0:订单号不存在", await other.Get(BGW, "type", "QXDD", "orderno", o[0]));   // another user's order
+        Assert.Equal("0", Site.Scalar("select order_status from x_kddd where order_number=@p0", o[0]));
         Assert.Equal("1:" + o[0], await site.Get(BGW, "type", "QXDD", "orderno", o[0]));
+        Assert.Equal("0:订单号不存在", await other.Get(BGW, "type", "DELETEORDER", "orderno", o[0]));
         Assert.Equal("1:" + o[0], await site.Get(BGW, "type", "DELETEORDER", "orderno", o[0]));
         Assert.Equal("d", Site.Scalar("select order_status from x_kddd where order_number=@p0", o[0]));
         Assert.Equal("0:订单号不存在", await site.Get(BGW, "type", "QXDD", "orderno", "DG0"));
