@@ -357,7 +357,7 @@ namespace XF_Web_Concise
                         SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                         wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
                         string day = System.DateTime.Now.ToShortDateString().ToString();
-                        string modifyEmailUrl = "http://" + Request.Headers["Host"] + Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                        string modifyEmailUrl = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                             "modifyinfo.aspx?uid=" + uid + "&email=" + value + "&verify=" + StringUtils.MD5Encode(uid + value + verifyKey + day);
                         String modifyEmailStr = formatModifyEmailString(value, modifyEmailUrl);
                         result = wsObj.SentMail("修改邮箱地址", modifyEmailStr, value, "MAIL_SERVICE_KEY_PLACEHOLDER");
@@ -425,7 +425,7 @@ namespace XF_Web_Concise
                                 SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                                 wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
                                 string day = System.DateTime.Now.ToShortDateString().ToString();
-                                string forgetPwdUrl = "http://" + Request.Headers["Host"] + Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                                string forgetPwdUrl = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                                     "resetpassword.aspx?uid=" + uid + "&verify=" +
                                     StringUtils.MD5Encode(uid + verifyKey + day);
                                 String forgetPwdStr = formatForgetPwdString(email, forgetPwdUrl);
@@ -452,7 +452,7 @@ namespace XF_Web_Concise
                         if (db.RunSqlGetDataTable(sql).Rows.Count > 0)
                         {
                             this.FSDX(account, "2");
-                            result = "1:发送成功phone:" + account;
+                            if (result.StartsWith("1:")) result = "1:发送成功phone:" + account;
                         }
                         else
                         {
@@ -486,7 +486,7 @@ namespace XF_Web_Concise
                 if (db.RunSqlGetDataTable(sql).Rows.Count > 0)
                 {
                     this.FSDX(account, "2");
-                    result = "1:发送成功phone:" + account;
+                    if (result.StartsWith("1:")) result = "1:发送成功phone:" + account;
                 }
                 else
                 {
@@ -532,7 +532,18 @@ namespace XF_Web_Concise
                 string time_reg_yzm = dt.Rows[0][timeflg].ToString();
                 string code_reg_yzm = dt.Rows[0][codeflg].ToString();
 
-                if (!code_reg_yzm.Equals(yzm)) return false;
+                //同一验证码最多输错5次，之后不再通过
+                string tries = "JYYZM" + codeflg + phone + code_reg_yzm;
+                lock (HttpRuntime.Cache)
+                {
+                    int n = Convert.ToInt32(HttpRuntime.Cache[tries]);
+                    if (n >= 5) return false;
+                    if (!code_reg_yzm.Equals(yzm))
+                    {
+                        HttpRuntime.Cache.Insert(tries, n + 1, null, DateTime.Now.AddMinutes(min), System.Web.Caching.Cache.NoSlidingExpiration);
+                        return false;
+                    }
+                }
                 return this.inTime(time_reg_yzm, min);
             }
             catch
@@ -564,7 +575,8 @@ namespace XF_Web_Concise
             {
 
                 string day = System.DateTime.Now.ToShortDateString().ToString();
-                if (StringUtils.MD5Encode(uid + verifyKey + day) != token)
+                string yesterday = System.DateTime.Now.AddDays(-1).ToShortDateString();//昨天发出的链接仍在24小时内
+                if (StringUtils.MD5Encode(uid + verifyKey + day) != token && StringUtils.MD5Encode(uid + verifyKey + yesterday) != token)
                 {
                     result = "0:数据校验错误";
                     return;
@@ -581,7 +593,7 @@ namespace XF_Web_Concise
             catch (Exception ex)
             {
                 result = "0:" + ex.Message;
-                db.RollBack();
+                if (db != null) db.RollBack();
             }
             finally
             {
@@ -610,6 +622,7 @@ namespace XF_Web_Concise
                     string sql = "update e_user set user_pwd='" + escapeSql(_newpwd) + "' where phone='" + escapeSql(phone) + "'";
                     db.BeginTransaction();
                     db.RunSql(sql);
+                    db.RunSql("update ph_vercode set forget_code=null,forget_time=null where phone=:phone", phone);//验证码只用一次
                     db.Commit();
                     result = "1:重置密码成功！点击确定跳转到登录页面";
                 }
@@ -632,10 +645,12 @@ namespace XF_Web_Concise
         {
             if (Session["verifyCode"] == null || verifycode != Session["verifyCode"].ToString())
             {
+                Session.Remove("verifyCode");//验证码只用一次
                 result = "0:验证码输入不正确，请重新输入！";
             }
             else
             {
+                Session.Remove("verifyCode");
                 OracleDB db = null;
                 string email = "";
                 try
@@ -697,8 +712,8 @@ namespace XF_Web_Concise
                         Session["uid"] = uid;
                         Session["uname"] = account;
                         //返回登录前的页面地址
-                        string refUrl = Request.UrlReferrer.ToString().Substring(Request.UrlReferrer.ToString().LastIndexOf("/") + 1).ToLower();
-                        refUrl = refUrl.Substring(0, refUrl.LastIndexOf("."));
+                        string refUrl = Request.UrlReferrer == null ? "" : Request.UrlReferrer.ToString().Substring(Request.UrlReferrer.ToString().LastIndexOf("/") + 1).ToLower();
+                        if (refUrl.Contains(".")) refUrl = refUrl.Substring(0, refUrl.LastIndexOf("."));
                         if (refUrl == "resultveiwing" || refUrl == "submitorder" || refUrl
                             == "choosecertificate" || refUrl == "myorder" || refUrl == "confirmorder")
                         {
@@ -736,8 +751,7 @@ namespace XF_Web_Concise
                     //成功
                     SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                     wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                    string url = "http://" + Request.Headers["Host"] +
-                        Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                    string url = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                         "registerActivity.aspx?uid=" + uid + "&token=" + StringUtils.MD5Encode(uid + verifyKey + day);
                     String str = formatActivityString(account, url);
                     result = wsObj.SentMail("激活地址", str, account, "MAIL_SERVICE_KEY_PLACEHOLDER");
@@ -778,8 +792,7 @@ namespace XF_Web_Concise
                     SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                     wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
                     string day = System.DateTime.Now.ToShortDateString().ToString();
-                    string url = "http://" + Request.Headers["Host"] +
-                        Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                    string url = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                         "registerActivity.aspx?uid=" + uid + "&token=" + StringUtils.MD5Encode(uid + verifyKey + day);
                     String str = formatActivityString(account, url);
                     result = wsObj.SentMail("激活地址", str, account, "MAIL_SERVICE_KEY_PLACEHOLDER");
@@ -850,8 +863,7 @@ namespace XF_Web_Concise
                         //成功
                         SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                         wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                        string url = "http://" + Request.Headers["Host"] +
-                            Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                        string url = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                             "registerActivity.aspx?uid=" + uid + "&token=" + StringUtils.MD5Encode(uid + verifyKey + day);
                         String str = formatActivityString(account, url);
                         result = wsObj.SentMail("激活地址", str, account, "MAIL_SERVICE_KEY_PLACEHOLDER");
@@ -956,7 +968,7 @@ namespace XF_Web_Concise
                     }
                     SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                     wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                    string forgetPwdUrl = "http://" + Request.Headers["Host"] + Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1) +
+                    string forgetPwdUrl = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                         "resetpassword.aspx?uid=" + uid + "&verify=" + StringUtils.MD5Encode(uid + verifyKey + day);
                     String forgetPwdStr = formatForgetPwdString(email, forgetPwdUrl);
 

@@ -65,7 +65,7 @@ namespace XF_Web_Concise
                     + ((Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1)))
                     + "registerActivity.aspx?"
                     + "uid=" + uid
-                    + "&token=" + SolaUtils.StringUtils.MD5Encode(uid + verifyKey + datestr)
+                    + "&token=" + HttpUtility.UrlEncode(token)
                     + "&verify=" + SolaUtils.StringUtils.MD5Encode(uid + verifyKey)
                     + "&error=" + error;
                 error = "<script language='javascript'>window.parent.location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';</script>";

@@ -36,6 +36,7 @@ public class AccountTests
         Assert.Contains("&error=" + Site.Md5("0result@token.verifyfail"), activation);
         Assert.Equal("1", Site.Scalar("select status from e_user where user_id=@p0", uid));
         Assert.Contains("帐号激活成功", await site.Get("registerActivity.aspx", "uid", uid, "error", Site.Md5("0result@token.verifyfail")));
+        Assert.DoesNotContain(token, await site.Get("registerActivity.aspx", "uid", uid, "token", "BAD"));   // a wrong token is not answered with the right one
     }
 
     [Fact]
@@ -106,6 +107,7 @@ public class AccountTests
         Assert.Equal("0:该手机号码信息不存在", await site.Get(RR, "type", "RESENDMESSAGE", "account", phone));
         Site.Exec("insert into e_user(user_id,phone,user_pwd,status) values(@p0,@p1,'OLD','1')", uid, phone);
         Assert.Equal("1:发送成功phone:" + phone, await site.Get(RR, "type", "RESENDMESSAGE", "account", phone));
+        Assert.Equal("0:请不要多次请求发送手机验证码", await site.Get(RR, "type", "RESENDMESSAGE", "account", phone));
         string code = (string)Site.Scalar("select forget_code from ph_vercode where phone=@p0", phone);
         Assert.Contains("找回密码验证码为：" + code, Site.Outbox(phone));
 
@@ -114,6 +116,12 @@ public class AccountTests
         Assert.Equal("0:手机验证码无效", await site.Get(RR, "type", "SZMM", "accountType", "2", "token", "0", "phone", phone, "pwd", "x"));
         Assert.StartsWith("1:", await site.Get(RR, "type", "SZMM", "accountType", "2", "token", code, "phone", phone, "pwd", "newpwd"));
         Assert.Equal("NEWPWD", Site.Scalar("select user_pwd from e_user where user_id=@p0", uid));
+        Assert.Equal("0:手机验证码无效", await site.Get(RR, "type", "SZMM", "accountType", "2", "token", code, "phone", phone, "pwd", "again"));   // used once only
+
+        Site.Exec("update ph_vercode set forget_code='1234',forget_time=now() where phone=@p0", phone);
+        for (int i = 0; i < 5; i++)
+            Assert.Equal("0:手机校验码错误", await site.Get(RR, "type", "JYYZM", "phone", phone, "yzm", "000" + i));
+        Assert.Equal("0:手机校验码错误", await site.Get(RR, "type", "JYYZM", "phone", phone, "yzm", "1234"));   // five wrong tries end the code
     }
 
     [Fact]

@@ -18,7 +18,7 @@ function hash(id) { return md5(val(id)).toUpperCase(); }
 function reload() { location.reload(); }
 function login() {
     call('RespondRequest', { type: 'YHDL', account: val('account'), pwd: hash('pwd'), verifyCode: val('verifyCode') },
-        function (r) { if (r.charAt(0) == '1') reload(); else show('loginMsg', message(r)); });
+        function (r) { if (r.charAt(0) == '1') reload(); else { show('loginMsg', message(r)); newCode(document.getElementById('verifyImg')); } });
     return false;
 }
 function logout() { call('BackGroundWork', { type: 'LOGOUT' }, function () { location = 'choosecertificate.aspx'; }); }

@@ -1,7 +1,7 @@
 // Stand-in for OracleDB of SolaUtils, the maker's database library, which no registry serves.
 // It runs the site's Oracle SQL on MariaDB in Oracle mode (through MySqlConnector) and itself
 // translates only what MariaDB lacks: a DATE plus or minus a number of days, to_char of a number
-// with one argument, and to_date(text, format).
+// with one argument, to_date(text, format), and Oracle bind variables (:name).
 using System;
 using System.Data;
 using System.Text;
@@ -52,6 +52,18 @@ namespace SolaUtils
                 return cmd.ExecuteNonQuery();
         }
 
+        /// <summary>Runs SQL whose values are Oracle bind variables (:name), bound in order of appearance.</summary>
+        public int RunSql(string sql, params object[] values)
+        {
+            int i = 0;
+            using (MySqlCommand cmd = new MySqlCommand(Translate(BindVariable.Replace(sql, m => "@p" + i++)), conn, tran))
+            {
+                for (int j = 0; j < values.Length; j++)
+                    cmd.Parameters.AddWithValue("@p" + j, values[j]);
+                return cmd.ExecuteNonQuery();
+            }
+        }
+
         public void BeginTransaction()
         {
             tran = conn.BeginTransaction();
@@ -78,6 +90,7 @@ namespace SolaUtils
 
         // A date column or sysdate plus or minus whole days: Oracle's DATE arithmetic.
         private static readonly Regex DateDays = new Regex(@"\b(sysdate|\w+_time)\s*([+-])\s*(\d+)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex BindVariable = new Regex(@"(?<![\w:']):[A-Za-z]\w*");
         private static readonly Regex ToCharStart = new Regex(@"\bto_char\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex ToDate = new Regex(@"\bto_date\s*\(\s*('(?:[^']|'')*')\s*,\s*'([^']*)'\s*\)", RegexOptions.IgnoreCase);
 
