@@ -86,10 +86,11 @@ namespace XF_Web_Concise
                         sql = "select email from e_user where user_id='" + SqlEscape(uid) + "'";//检测数据是否存在
                         try
                         {
-                            email = Convert.ToString(dt.Rows[0]["email"]);
+                            dt = db.RunSqlGetDataTable(sql);
+                            string oldEmail = Convert.ToString(dt.Rows[0]["email"]);
                             string parten = @"^[0-9\-._a-zA-Z]{1,}@[0-9\-._a-zA-Z]{1,}\.[0-9\-._a-zA-Z]{1,}$";
                             Regex re = new Regex(parten);
-                            if (email == "" || !re.IsMatch(email))
+                            if (oldEmail == "" || !re.IsMatch(oldEmail))
                             {
                                 sql = "update e_user set email='" + SqlEscape(email) + "' where user_id='" + SqlEscape(uid) + "'";
                                 db.RunSql(sql);
@@ -217,7 +218,7 @@ namespace XF_Web_Concise
             try
             {
                 double amount = Convert.ToDouble(fee);
-                if (amount == 0)
+                if (amount <= 0)
                     throw new Exception("aaa");
             }
             catch
@@ -483,7 +484,7 @@ namespace XF_Web_Concise
                         result = "0:该相片已过期";
                         return;
                     }
-                    if (sArray[0] == "local" && Convert.ToInt32(dt.Rows[0]["bzw"]) != 3 && Convert.ToInt32(dt.Rows[0]["bzw"]) != 4 && Convert.ToInt32(dt.Rows[0]["bzw"]) != 5 && Convert.ToInt32(dt.Rows[0]["bzw"]) != 7 && Convert.ToInt32(dt.Rows[0]["bzw"]) != 9 && dt.Rows[0]["bzw"].ToString() != "d")
+                    if (sArray[0] == "local" && dt.Rows[0]["bzw"].ToString() != "3" && dt.Rows[0]["bzw"].ToString() != "4" && dt.Rows[0]["bzw"].ToString() != "5" && dt.Rows[0]["bzw"].ToString() != "7" && dt.Rows[0]["bzw"].ToString() != "9" && dt.Rows[0]["bzw"].ToString() != "d")
                     {
                         if (string.IsNullOrEmpty(userID))
                         {
@@ -495,7 +496,7 @@ namespace XF_Web_Concise
                         }
                         return;
                     }
-                    if (sArray[0] == "other" && (Convert.ToInt32(dt.Rows[0]["bzw"]) == 3 || Convert.ToInt32(dt.Rows[0]["bzw"]) == 4 || Convert.ToInt32(dt.Rows[0]["bzw"]) == 5 || Convert.ToInt32(dt.Rows[0]["bzw"]) == 7 || Convert.ToInt32(dt.Rows[0]["bzw"]) == 9 || dt.Rows[0]["bzw"].ToString() == "d"))
+                    if (sArray[0] == "other" && (dt.Rows[0]["bzw"].ToString() == "3" || dt.Rows[0]["bzw"].ToString() == "4" || dt.Rows[0]["bzw"].ToString() == "5" || dt.Rows[0]["bzw"].ToString() == "7" || dt.Rows[0]["bzw"].ToString() == "9" || dt.Rows[0]["bzw"].ToString() == "d"))
                     {
                         if (string.IsNullOrEmpty(userID))
                         {
@@ -1878,6 +1879,7 @@ namespace XF_Web_Concise
                 dt = db.RunSqlGetDataTable(sql);
                 if (!(dt.Rows.Count > 0))//如果没有新的 则检索旧的
                 {
+                    tmpdb.Dispose();
                     tmpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     sql = "select picture_id as 图像号,c.zjlx as 证件代码,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info_" + PrivateFun.GetPictureMonth(Pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
                     try
@@ -2325,6 +2327,7 @@ namespace XF_Web_Concise
                         sCookie = new HttpCookie("uniquesign");
                         if (aList != null && aList.Count > 0)
                         {
+                            sCookie.Value = Request.Cookies["uniquesign"].Value;//保留已有的标识
                             if (!string.IsNullOrEmpty(uniqueSign) && !aList.Contains(uniqueSign))
                             {
                                 sCookie.Value = Request.Cookies["uniquesign"].Value + "#" + uniqueSign;

@@ -29,7 +29,7 @@ namespace XF_Web_Concise
             try
             {
                 string safeUid = uid == null ? null : uid.Replace("'", "''");
-                sql = "select count(*) from torlatec_original_photo_gallery o,u_upload_auto u where o.user_id='" + safeUid + "' and o.picture_id=u.picture_id and ((u.check_result='合格') or (u.check_result='预审合格' and u.check_mode='1') or (u.checked='1' and u.check_mode!='1')) order by o.create_time desc";
+                sql = "select count(*) from torlatec_original_photo_gallery o,u_upload_auto u where o.user_id='" + safeUid + "' and o.picture_id=u.picture_id and ((u.check_result='合格') or (u.check_result='预审合格' and u.check_mode='1') or (u.checked='1' and u.check_mode!='1'))";
                 db = new SolaUtils.OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
 
                 dt = db.RunSqlGetDataTable(sql);

@@ -67,6 +67,11 @@ public class AccountTests
         Assert.Equal(Site.Md5(site.Password), Site.Scalar("select user_pwd from e_user where user_id=@p0", site.Uid));
         Assert.Contains(site.Email, await site.Get("myorder.aspx"));
         Assert.Equal("3:检测成功", await new Site().Get(BGW, "type", "EMAILREGIST", "email", site.Email));
+
+        string uid = "8" + Site.Next(), email = "e" + uid + "@test.cn";   // a user with no e-mail yet gets this one
+        Site.Exec("insert into e_user(user_id,status) values(@p0,'1')", uid);
+        Assert.Equal("1:检测成功", await new Site().Get(BGW, "type", "EMAILREGIST", "email", email, "uid", uid));
+        Assert.Equal(email, Site.Scalar("select email from e_user where user_id=@p0", uid));
     }
 
     [Fact]

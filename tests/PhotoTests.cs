@@ -19,6 +19,9 @@ public class PhotoTests
         Assert.Equal("0:参数错误", await site.Get(BGW, "type", "TXCX", "info", "other#" + pid));
         Assert.Equal("0:该相片不存在", await site.Get(BGW, "type", "TXCX", "info", "other#" + Site.Pid() + "#1"));
         Assert.Equal("0:没有该订单号", await site.Get(BGW, "type", "TXCX", "info", "order#DG0#1"));
+        string old = Site.Pid();
+        Site.AddPhoto(old, xpbz: "d");
+        Assert.Equal("0:该相片属于旧版证照，\n请登录后使用旧版证照通道进行查询", await site.Get(BGW, "type", "TXCX", "info", "other#" + old + "#1"));
     }
 
     [Fact]
@@ -65,6 +68,8 @@ public class PhotoTests
         Site.Exec("insert into u_upload_auto(picture_id,zjlx,province,city,checked,check_result,check_mode,uniquesign) values(@p0,'11','广东省','深圳市','2','不合格','0',@p1)", pid, sign);
         Assert.Equal("2:不合格", await site.Get(BGW, "type", "JCJG", "pid", pid));
         Assert.Equal(sign, site.Cookies.GetCookies(new Uri(Site.Base))["uniquesign"].Value);
+        Assert.Equal("2:不合格", await site.Get(BGW, "type", "JCJG", "pid", pid));
+        Assert.Equal(sign, site.Cookies.GetCookies(new Uri(Site.Base))["uniquesign"].Value);   // kept when asked again
         Site.Exec("update u_upload_auto set checked='1',check_result='合格' where picture_id=@p0", pid);
         Assert.Equal("1:成功", await site.Get(BGW, "type", "JCJG", "pid", pid));
         Assert.Equal("", site.Cookies.GetCookies(new Uri(Site.Base))["uniquesign"].Value);
