@@ -162,11 +162,12 @@ namespace XF_Web_Concise
 
                             if (node.Attributes["info"] != null)
                             {
+                                string shown_id = picture_id;//只遮住显示的图像号，后面的查询仍用原图像号
                                 if (Request.UrlReferrer!=null && Request.UrlReferrer.ToString().Substring(Request.UrlReferrer.ToString().LastIndexOf("/") + 1)== "resultveiwing.aspx")
                                 {
-                                    picture_id = "******************";
+                                    shown_id = "******************";
                                 }
-                                temptext = temptext.Replace("$pid$", picture_id).Replace("$zjlx$", zjtype).Replace("$hkd$", czdz)
+                                temptext = temptext.Replace("$pid$", shown_id).Replace("$zjlx$", zjtype).Replace("$hkd$", czdz)
                                     .Replace("$cjsj$", date).Replace("$sfzmhm$", zjhm);
                                 if (xpbz != "3" && xpbz != "4" && xpbz != "5" && xpbz!="7" && xpbz!="9")
                                 {
@@ -193,8 +194,11 @@ namespace XF_Web_Concise
                                     {
                                         sql = "select tel_num,unit_name from u_user where user_id='" + SqlText(dtunitinfo.Rows[0]["user_id"].ToString()) + "'";
                                         dtunitinfo = db.RunSqlGetDataTable(sql);
-                                        tel = dtunitinfo.Rows[0]["tel_num"].ToString();
-                                        Unit = dtunitinfo.Rows[0]["unit_name"].ToString();
+                                        if (dtunitinfo.Rows.Count > 0)
+                                        {
+                                            tel = dtunitinfo.Rows[0]["tel_num"].ToString();
+                                            Unit = dtunitinfo.Rows[0]["unit_name"].ToString();
+                                        }
                                     }
                                     temptext = temptext.Replace("$unit_name$", Unit).Replace("$tel_num$", tel);
 
@@ -207,7 +211,7 @@ namespace XF_Web_Concise
                                         try
                                         {
                                             dtunitinfo = db.RunSqlGetDataTable(sql);
-                                            if (dt.Rows.Count > 0)
+                                            if (dtunitinfo.Rows.Count > 0)
                                             {
                                                 _zzdz = dtunitinfo.Rows[0]["zzdz"].ToString();
                                                 _lxdh = dtunitinfo.Rows[0]["lxfs"].ToString();
@@ -240,7 +244,9 @@ namespace XF_Web_Concise
                             float x = 0;
                             float y = 0;
 
-                            Bitmap img = new Bitmap(System.Drawing.Image.FromFile(dir + node.InnerText));
+                            System.Drawing.Image file = System.Drawing.Image.FromFile(dir + node.InnerText);
+                            Bitmap img = new Bitmap(file);
+                            file.Dispose();
 
                             x = (float)Convert.ToDouble(node.Attributes["x"].Value);
                             y = (float)Convert.ToDouble(node.Attributes["y"].Value);
@@ -258,6 +264,7 @@ namespace XF_Web_Concise
                             Pen pen = new Pen(brush, (float)Convert.ToDouble(node.Attributes["pen-width"].Value));
                             pen.DashStyle = (System.Drawing.Drawing2D.DashStyle)Enum.Parse(enumType: typeof(DashStyle), value: node.Attributes["dash-style"].Value, ignoreCase: true);
                             templateG.DrawLine(pen, x1, y1, x2, y2);
+                            pen.Dispose();
                         }
                         else if (node.Name == "rect")
                         {
@@ -269,6 +276,7 @@ namespace XF_Web_Concise
                             Pen pen = new Pen(brush, (float)Convert.ToDouble(node.Attributes["pen-width"].Value));
                             pen.DashStyle = (System.Drawing.Drawing2D.DashStyle)Enum.Parse(enumType: typeof(DashStyle), value: node.Attributes["dash-style"].Value, ignoreCase: true);
                             templateG.DrawRectangle(pen, x, y, w, h);
+                            pen.Dispose();
                         }
                         else if (node.Name == "pic")
                         {
@@ -278,6 +286,7 @@ namespace XF_Web_Concise
                             int h = System.Convert.ToInt32(node.Attributes["h"].Value);
                             Bitmap imgResize = new Bitmap(imgpic, w, h);
                             templateG.DrawImage(imgResize, x, y);
+                            imgResize.Dispose();
                         }
                     }
 
@@ -294,10 +303,18 @@ namespace XF_Web_Concise
                         g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
                         g.DrawImage(templateJPG, new Rectangle(0, 0, useBitmap.Width, useBitmap.Height), new Rectangle(0, 0, templateJPG.Width, templateJPG.Height),
                             GraphicsUnit.Pixel);
+                        g.Dispose();
                     }
                     MemoryStream ms = new MemoryStream();
                     useBitmap.Save(ms, ImageFormat.Png);
-                    byte[] jpegdata = ms.GetBuffer();
+                    byte[] jpegdata = ms.ToArray();
+                    if (useBitmap != templateJPG) useBitmap.Dispose();
+                    foreach (Font font in dicFonts.Values) font.Dispose();
+                    brush.Dispose();
+                    imgpic.Dispose();
+                    stream.Dispose();
+                    templateG.Dispose();
+                    templateJPG.Dispose();
                     Response.ContentType = "image/png";
                     Response.OutputStream.Write(jpegdata, 0, jpegdata.Length);
                 }
@@ -370,10 +387,11 @@ namespace XF_Web_Concise
                 newImage.Dispose();
                 canvas.Dispose();
 
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
             else
             {
+                oldImage.Dispose();
                 return imageFile;
             }
         }

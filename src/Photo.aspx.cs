@@ -57,7 +57,8 @@ namespace XF_Web_Concise
 
                 MemoryStream stream1 = new MemoryStream();
                 thumbmap.Save(stream1, System.Drawing.Imaging.ImageFormat.Jpeg);
-                byte[] bt = stream1.GetBuffer();
+                byte[] bt = stream1.ToArray();
+                stream1.Dispose();
 
                 if (height == 0)
                 {
@@ -80,6 +81,8 @@ namespace XF_Web_Concise
                 {
                     bt = HzPic.ResizeImageFile(bt, width, height);
                 }
+                thumbmap.Dispose();
+                stream.Dispose();
                 Response.ContentType = "image/JPEG";
                 Response.OutputStream.Write(bt, 0, bt.Length);
             }
@@ -127,10 +130,11 @@ namespace XF_Web_Concise
                 sourceshow.Dispose();
                 thumbnailimg.Dispose();
                 g.Dispose();
-                return memortstream.GetBuffer();
+                return memortstream.ToArray();
             }
             else
             {
+                source.Dispose();
                 return imageFile;
             }
         }

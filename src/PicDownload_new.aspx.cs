@@ -136,11 +136,16 @@ namespace XF_Web_Concise
 
                             //叠加图片
                             g.DrawImage(rst_t, new Point(pic_x, pic_y));
+                            if (rst_t != pic) rst_t.Dispose();
                         }
                     }
                     MemoryStream fs = new MemoryStream();
                     rst.Save(fs, ImageFormat.Jpeg);
-                    ret = fs.GetBuffer();
+                    ret = fs.ToArray();
+                    g.Dispose();
+                    rst.Dispose();
+                    pic.Dispose();
+                    stream.Dispose();
                 }
                 else throw new Exception("照片不存在");
             }
@@ -252,12 +257,18 @@ namespace XF_Web_Concise
                     g.DrawImage(subPic, new Point(sltX, sltY));
                     MemoryStream fs = new MemoryStream();
                     rst.Save(fs, ImageFormat.Jpeg);
-                    ret = fs.GetBuffer();
+                    ret = fs.ToArray();
+                    subPic.Dispose();
+                    g.Dispose();
+                    rst.Dispose();
+                    pic.Dispose();
+                    stream.Dispose();
                     if (iw != 0 && ih != 0)
                     {
                         ret = ResizeImageFile(ret, iw, ih);
                     }
                 }
+                else throw new Exception("照片不存在");
             }
             finally
             {
@@ -291,8 +302,12 @@ namespace XF_Web_Concise
             if (Request.QueryString["pcode"] == null || Request.QueryString["pcode"] == "")
             {//未指定访问密钥
                 if (sizeW != 0 && sizeH != 0)
-                {//访问缩放后的图片不必输入访问密钥
-
+                {//访问缩放后的图片不必输入访问密钥，但尺寸须小于原图，否则得到的就是原图
+                    using (System.Drawing.Image original = System.Drawing.Image.FromStream(new MemoryStream(getimg(pid, ""))))
+                    {
+                        if (sizeW >= original.Width && sizeH >= original.Height)
+                            Response.End();
+                    }
                 }
                 else
                 {
@@ -348,7 +363,7 @@ namespace XF_Web_Concise
                 imgToResize.Dispose();
                 btm.Dispose();
                 graphic.Dispose();
-               return imgStream.GetBuffer();
+               return imgStream.ToArray();
             }
             else
             {

@@ -53,7 +53,7 @@ namespace XF_Web_Concise
                     byte[] buffer = (byte[])dt.Rows[0]["xp"];
                     System.Drawing.Image bitmap = System.Drawing.Image.FromStream(new MemoryStream(buffer));
 
-                    string tempDir = AppDomain.CurrentDomain.BaseDirectory + @"PhotoCut\" + pid + @"\";
+                    string tempDir = AppDomain.CurrentDomain.BaseDirectory + @"PhotoCut\" + pid + "_" + Guid.NewGuid().ToString("N") + @"\";//每次请求各用一个目录
                     string rawPic = tempDir + @"RAW_" + pid + ".jpg";
                     string pcutPic = tempDir + @"CUT_" + pid + ".jpg";
 
@@ -63,6 +63,7 @@ namespace XF_Web_Concise
                     }
 
                     bitmap.Save(rawPic, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    bitmap.Dispose();
                     ContourDraw(rawPic, pcutPic);
 
                     if (System.IO.File.Exists(pcutPic))
@@ -72,9 +73,10 @@ namespace XF_Web_Concise
                         MemoryStream ms = new MemoryStream();
 
                         p.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        byte[] picData = ms.GetBuffer();
+                        byte[] picData = ms.ToArray();
                         picData = HzPic.ResizeImageFile(picData, 280, 240);
                         ms.Dispose();
+                        p.Dispose();
                         fs.Dispose();
                         Directory.Delete(tempDir, true);
 
@@ -83,6 +85,7 @@ namespace XF_Web_Concise
                     }
                     else
                     {
+                        Directory.Delete(tempDir, true);
                         Response.End();
                     }
                 }
@@ -155,8 +158,11 @@ namespace XF_Web_Concise
                 MemoryStream ms = new MemoryStream();
                 
                 p.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-                byte[] picData = ms.GetBuffer();
+                byte[] picData = ms.ToArray();
                 picData = HzPic.ResizeImageFile(picData, width, height);
+                ms.Dispose();
+                p.Dispose();
+                stream.Dispose();
 
                 Response.ContentType = "image/JPEG";
                 Response.OutputStream.Write(picData, 0, picData.Length);                 

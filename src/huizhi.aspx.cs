@@ -41,13 +41,18 @@ namespace XF_Web_Concise
                         sql = "select xpbz as 相片标志 from u_check_info_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid + "'";
                         dt = n2_oracledb.RunSqlGetDataTable(sql);
                     }
-                    string user_id = "0";
-                    string parameter = pid + user_id + KEY + DateTime.Now.ToString("yyMMdd");
-                    String path = System.Configuration.ConfigurationManager.AppSettings["HuiZhiPath"];
+                    //旧版证照（相片标志3、4、5、7、9、d）用本站按证件类型的回执，其余跳转到回执站点
+                    string xpbz = dt.Rows.Count > 0 ? dt.Rows[0]["相片标志"].ToString() : "";
+                    if (xpbz != "3" && xpbz != "4" && xpbz != "5" && xpbz != "7" && xpbz != "9" && xpbz != "d")
+                    {
+                        string user_id = "0";
+                        string parameter = pid + user_id + KEY + DateTime.Now.ToString("yyMMdd");
+                        String path = System.Configuration.ConfigurationManager.AppSettings["HuiZhiPath"];
 
-                    Response.Redirect(path + "?pid=" + pid + "&user_id=" + user_id
-                                                   + "&code=" + StringUtils.MD5Encode(parameter) + "&xgzs=123");
-                    Response.End();
+                        Response.Redirect(path + "?pid=" + pid + "&user_id=" + user_id
+                                                       + "&code=" + StringUtils.MD5Encode(parameter) + "&xgzs=123");
+                        Response.End();
+                    }
                 }
                 catch
                 {

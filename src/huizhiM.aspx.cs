@@ -34,7 +34,7 @@ namespace XF_Web_Concise
             // The hash is taken over the cleaned, upper-cased pid, so pcode must match that form
             // and not the raw query value.
             pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
-            if (StringUtils.MD5Encode(pid + "PID_CODE_KEY_PLACEHOLDER").ToUpper() != Request.QueryString["pcode"].ToUpper())
+            if (StringUtils.MD5Encode(pid + "PHOTO_RECEIPT_SALT_PLACEHOLDER").ToUpper() != Request.QueryString["pcode"].ToUpper())
             {
                 Response.End();
             }

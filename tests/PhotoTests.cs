@@ -97,13 +97,26 @@ public class PhotoTests
         var sheet = await site.Response("PicDownload_new.aspx", "pid", pid, "w", "600", "h", "400");
         Assert.Equal("image/JPEG", sheet.Content.Headers.ContentType.MediaType);
         Assert.True((await sheet.Content.ReadAsByteArrayAsync()).Length > 1000);
+        Assert.Equal(0, (await site.Get("PicDownload_new.aspx", "pid", pid, "w", "5000", "h", "5000")).Length);   // no smaller than the sheet: needs the key
 
-        string unit = "unit" + Site.Next();
+        string unit = "unit" + Site.Next(), other = Site.Pid();
+        Site.AddPhoto(other, user: "nounit" + Site.Next());
+        Assert.Equal("image/png", (await site.Response("HzPic.aspx", "pid", other)).Content.Headers.ContentType.MediaType);   // a unit with no u_user row
         Site.Exec("insert into u_user(user_id,tel_num,unit_name) values(@p0,'020-1','采集点')", unit);
         Site.Exec("update u_check_info set user_id=@p0 where picture_id=@p1", unit, pid);
         var receipt = await site.Response("HzPic.aspx", "pid", pid);
         Assert.Equal("image/png", receipt.Content.Headers.ContentType.MediaType);
-    
+
+        // From resultveiwing.aspx the picture id is masked, and the unit is still looked up by the real one.
+        Site.Exec("update u_check_info set check_time='2026-01-02 03:04:05' where picture_id in (@p0,@p1)", pid, other);
+        async Task<byte[]> FromResultPage(string id)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "HzPic.aspx?pid=" + id);
+            request.Headers.Referrer = new Uri(Site.Base + "resultveiwing.aspx");
+            return await (await site.Http.SendAsync(request)).Content.ReadAsByteArrayAsync();
+        }
+        Assert.NotEqual(await FromResultPage(other), await FromResultPage(pid));
+
     }
 
     // Width and height from a JPEG's start-of-frame segment.
@@ -141,14 +154,20 @@ public class PhotoTests
         Assert.Contains("iframe id=\"receipt\" src=\"huizhi.aspx?pid=" + pid + "&amp;pcode=" + pcode, await site.Get("printhuizhi.aspx", "pid", pid, "pcode", pcode));
 
         foreach (string kind in new[] { "bay", "crjamhxz", "crjcq", "crjgz", "crjyn", "edzgd", "edzgdzh", "edzgx", "edzhn", "edzjj", "shbzk", "shbzkst" })
-            Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get("HZ/huizhi_" + kind + ".aspx", "pid", pid, "pcode", Site.Md5(pid + "PID_CODE_KEY_PLACEHOLDER")));
+            Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get("HZ/huizhi_" + kind + ".aspx", "pid", pid, "pcode", pcode));
         Assert.Equal("", await site.Get("HZ/huizhi_edzgd.aspx", "pid", pid, "pcode", "X"));
         string old = Site.Pid(400);
-        Assert.Contains("该相片已过期", await site.Get("HZ/huizhi_bay.aspx", "pid", old, "pcode", Site.Md5(old + "PID_CODE_KEY_PLACEHOLDER")));
+        Assert.Contains("该相片已过期", await site.Get("HZ/huizhi_bay.aspx", "pid", old, "pcode", Site.Md5(old + "PHOTO_RECEIPT_SALT_PLACEHOLDER")));
+
+        string legacy = Site.Pid(prefix: "AA2");   // an old-version photo (flag 3) gets the site's own receipt for its type
+        Site.AddPhoto(legacy, xpbz: "3");
+        string local = (await site.Response("huizhi.aspx", "pid", legacy, "pcode", Site.Md5(legacy + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
+        Assert.StartsWith("/HZ/huizhi_shbzk.aspx?pid=" + legacy, local);
+        Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get(local.Substring(1)));
 
         string yn = "5301" + pid.Substring(1, 6) + Site.Next().ToString("00000").Substring(0, 5);
         Site.AddPhoto(yn);
         Site.Exec("insert into u_sfzh(picture_id,sfzh) values(@p0,'E530102199001011234')", yn);
-        Assert.Contains("身份证明号码：530102199001011234", await site.Get("HZ/huizhi_crjyn.aspx", "pid", yn, "pcode", Site.Md5(yn + "PID_CODE_KEY_PLACEHOLDER")));
+        Assert.Contains("身份证明号码：530102199001011234", await site.Get("HZ/huizhi_crjyn.aspx", "pid", yn, "pcode", Site.Md5(yn + "PHOTO_RECEIPT_SALT_PLACEHOLDER")));
     }
 }
