@@ -76,7 +76,7 @@ namespace XF_Web_Concise
             Dictionary<string, string> picInfoDic = PrivateFun.LoadPicCookies(this, paysign, "");
             if (picInfoDic.Count <= 0) Response.Redirect("~/choosecertificate.aspx");
             if (paysign == "collection") colFee = handlingFee * picInfoDic.Count;
-            if (paysign == "s_print_deal" && Request.Params["dealtype"].ToString() == "1")
+            if (paysign == "s_print_deal" && Request.Params["dealtype"] == "1")
             {
                 dealtype = Request.Params["dealtype"].ToString();
                 colFee = addFee;

@@ -54,7 +54,7 @@ namespace XF_Web_Concise
             }
             interfacePath = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
             vcode = StringUtils.MD5Encode(pid + "PHOTO_RECEIPT_KEY_PLACEHOLDER");
-            if (pid.Substring(0, 2).ToUpper() == "ZH")
+            if (pid.ToUpper().StartsWith("ZH"))
             {
                 hzdisplay = "display:none";
             }

@@ -215,7 +215,7 @@ namespace XF_Web_Concise
             }
             catch (Exception ee)
             {
-                Response.Write("<script type='text/javascript'>alert('" + ee.Message + "');window.location='choosecertificate.aspx';</script>");
+                Response.Write("<script type='text/javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ee.Message) + "');window.location='choosecertificate.aspx';</script>");
             }
             finally
             {

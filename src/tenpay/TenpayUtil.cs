@@ -88,7 +88,7 @@ namespace tenpay
                 int n = length - str.Length;
                 while (n > 0)
                 {
-                    str = str.Insert(0, "0");
+                    str = str.Insert(0, rand.Next(10).ToString());
                     n--;
                 }
             }
