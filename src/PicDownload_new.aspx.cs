@@ -289,6 +289,7 @@ namespace XF_Web_Concise
             string pid = "";
             pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
             int sizeW = 0, sizeH = 0;
+            byte[] sheet = null;//未指定访问密钥时已画好的原图
             //确认图片尺寸
             if (Request.QueryString["w"] != null && Request.QueryString["w"].ToString() != "")
             {
@@ -303,7 +304,8 @@ namespace XF_Web_Concise
             {//未指定访问密钥
                 if (sizeW != 0 && sizeH != 0)
                 {//访问缩放后的图片不必输入访问密钥，但尺寸须小于原图，否则得到的就是原图
-                    using (System.Drawing.Image original = System.Drawing.Image.FromStream(new MemoryStream(getimg(pid, ""))))
+                    sheet = getimg(pid, "");
+                    using (System.Drawing.Image original = System.Drawing.Image.FromStream(new MemoryStream(sheet)))
                     {
                         if (sizeW >= original.Width && sizeH >= original.Height)
                             Response.End();
@@ -325,7 +327,7 @@ namespace XF_Web_Concise
 
             Response.AppendHeader("Content-Disposition", "attachment;filename=" + pid + "_4R.jpg");
             Response.ContentType = "image/JPEG";
-            byte[] img = getimg(pid, sizeW, sizeH);
+            byte[] img = sheet != null ? ResizeImageFile(sheet, sizeW, sizeH) : getimg(pid, sizeW, sizeH);
             Response.OutputStream.Write(img, 0, img.Length);
         }
         
