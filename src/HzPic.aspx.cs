@@ -21,15 +21,15 @@ namespace XF_Web_Concise
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Request.QueryString["pid"] == null || Request.QueryString["pid"].ToString() == "") return;
+            if (Request.QueryString["pid"] == null || Request.QueryString["pid"] == "") return;
 
             int resizew = 0;
             int resizeh = 0;
-            if (Request.QueryString["w"] != null && Request.QueryString["w"].ToString() != "")
+            if (Request.QueryString["w"] != null && Request.QueryString["w"] != "")
             {
                 resizew = Convert.ToInt32(Request.QueryString["w"]);
             }
-            if (Request.QueryString["h"] != null && Request.QueryString["h"].ToString() != "")
+            if (Request.QueryString["h"] != null && Request.QueryString["h"] != "")
             {
                 resizeh = Convert.ToInt32(Request.QueryString["h"]);
             }
@@ -356,12 +356,12 @@ namespace XF_Web_Concise
             int maxH;
 
             maxW = targetSizeW;
-            maxH = (int)(oldImage.Height * ((float)targetSizeW / (float)oldImage.Width));
+            maxH = (int)(oldImage.Height * ((float)targetSizeW / oldImage.Width));
 
             if (maxH > targetSizeH)
             {
                 maxH = targetSizeH;
-                maxW = (int)(oldImage.Width * ((float)targetSizeH / (float)oldImage.Height));
+                maxW = (int)(oldImage.Width * ((float)targetSizeH / oldImage.Height));
             }
 
 
@@ -370,8 +370,8 @@ namespace XF_Web_Concise
                 System.Drawing.Image __initImage = System.Drawing.Image.FromStream(new MemoryStream(imageFile));
 
                 //原始图片写到画布上
-                System.Drawing.Image newImage = new Bitmap(maxW, maxH, PixelFormat.Format24bppRgb);
-                ((Bitmap)newImage).SetResolution(72, 72);
+                Bitmap newImage = new Bitmap(maxW, maxH, PixelFormat.Format24bppRgb);
+                newImage.SetResolution(72, 72);
                 Graphics canvas = Graphics.FromImage(newImage);
                 canvas.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 canvas.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;

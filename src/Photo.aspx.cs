@@ -104,11 +104,11 @@ namespace XF_Web_Concise
             System.Drawing.Image source = System.Drawing.Image.FromStream(new MemoryStream(imageFile));
             int targetSizeovW = targetSizeW, targetSizeovH;
 
-            targetSizeovH = (int)(source.Height * ((float)targetSizeW / (float)source.Width));
+            targetSizeovH = (int)(source.Height * ((float)targetSizeW / source.Width));
             if (targetSizeovH < targetSizeH)
             {
                 targetSizeovH = targetSizeH;
-                targetSizeovW = (int)(source.Width * ((float)targetSizeH / (float)source.Height));
+                targetSizeovW = (int)(source.Width * ((float)targetSizeH / source.Height));
             }
 
             if (targetSizeW < source.Width || targetSizeH < source.Height)

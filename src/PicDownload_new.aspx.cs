@@ -291,11 +291,11 @@ namespace XF_Web_Concise
             int sizeW = 0, sizeH = 0;
             byte[] sheet = null;//未指定访问密钥时已画好的原图
             //确认图片尺寸
-            if (Request.QueryString["w"] != null && Request.QueryString["w"].ToString() != "")
+            if (Request.QueryString["w"] != null && Request.QueryString["w"] != "")
             {
                 sizeW = Convert.ToInt32(Request.QueryString["w"]);
             }
-            if (Request.QueryString["h"] != null && Request.QueryString["h"].ToString() != "")
+            if (Request.QueryString["h"] != null && Request.QueryString["h"] != "")
             {
                 sizeH = Convert.ToInt32(Request.QueryString["h"]);
             }
@@ -340,11 +340,11 @@ namespace XF_Web_Concise
 
             int targetH, targetW;
             targetW = targetSizeW;
-            targetH = (int)(original.Height * ((float)targetSizeW / (float)original.Width));
+            targetH = (int)(original.Height * ((float)targetSizeW / original.Width));
             if (targetH > targetSizeH)
             {
                 targetH = targetSizeH;
-                targetW = (int)(original.Width * ((float)targetSizeH / (float)original.Height));
+                targetW = (int)(original.Width * ((float)targetSizeH / original.Height));
             }
 
             if (targetSizeW < original.Width || targetSizeH < original.Height)

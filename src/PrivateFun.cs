@@ -51,7 +51,7 @@ namespace XF_Web_Concise
             if (pid.Length != 15 && pid.Length != 18)
                 return 0;
 
-            int iYxqlen = new int();
+            int iYxqlen = 0;
 
             pid = pid.ToUpper();
             if (pid.Substring(0, 2) == "ZH")
@@ -479,7 +479,7 @@ namespace XF_Web_Concise
 
             if (paysign == "collection" || paysign == "only_print" || paysign == "s_only_prnit" || paysign == "s_print_deal")
             {
-                pid2 = page.Request.Cookies[cookiesName] == null ? null : page.Server.UrlDecode(page.Request.Cookies[cookiesName].Value.ToString()).Split(',');
+                pid2 = page.Request.Cookies[cookiesName] == null ? null : page.Server.UrlDecode(page.Request.Cookies[cookiesName].Value).Split(',');
             }
 
             Dictionary<string, string> dic = new Dictionary<string, string>();
@@ -497,7 +497,7 @@ namespace XF_Web_Concise
 
                         if (paysign == "only_print")
                         {
-                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value.ToString()) : "";
+                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value) : "";
                             if (num == "")
                             {
                                 num = "1";
@@ -506,7 +506,7 @@ namespace XF_Web_Concise
                         }
                         else
                         {
-                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value.ToString()) : "";
+                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value) : "";
                         }
                         if (num != "")
                         {
@@ -596,7 +596,7 @@ namespace XF_Web_Concise
                 {
                     rng.GetBytes(buffer);
                     iStart = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)originalString.Length);
-                    ranstr += (originalString[iStart]).ToString();
+                    ranstr += originalString[iStart];
                 }
             }
 

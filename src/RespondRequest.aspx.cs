@@ -258,7 +258,7 @@ namespace XF_Web_Concise
         //验证邮箱并保存邮箱
         private void XGYX(string uid, string email, string verify)
         {
-            string time = System.DateTime.Now.ToShortDateString().ToString();
+            string time = System.DateTime.Now.ToShortDateString();
             if (verify != StringUtils.MD5Encode(uid + email + verifyKey + time))
             {
                 result = "0:数据校验失败";
@@ -356,7 +356,7 @@ namespace XF_Web_Concise
                         //成功
                         SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                         wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                        string day = System.DateTime.Now.ToShortDateString().ToString();
+                        string day = System.DateTime.Now.ToShortDateString();
                         string modifyEmailUrl = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                             "modifyinfo.aspx?uid=" + uid + "&email=" + value + "&verify=" + StringUtils.MD5Encode(uid + value + verifyKey + day);
                         String modifyEmailStr = formatModifyEmailString(value, modifyEmailUrl);
@@ -424,7 +424,7 @@ namespace XF_Web_Concise
                             {
                                 SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                                 wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                                string day = System.DateTime.Now.ToShortDateString().ToString();
+                                string day = System.DateTime.Now.ToShortDateString();
                                 string forgetPwdUrl = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                                     "resetpassword.aspx?uid=" + uid + "&verify=" +
                                     StringUtils.MD5Encode(uid + verifyKey + day);
@@ -574,7 +574,7 @@ namespace XF_Web_Concise
             try
             {
 
-                string day = System.DateTime.Now.ToShortDateString().ToString();
+                string day = System.DateTime.Now.ToShortDateString();
                 string yesterday = System.DateTime.Now.AddDays(-1).ToShortDateString();//昨天发出的链接仍在24小时内
                 if (StringUtils.MD5Encode(uid + verifyKey + day) != token && StringUtils.MD5Encode(uid + verifyKey + yesterday) != token)
                 {
@@ -739,7 +739,7 @@ namespace XF_Web_Concise
         }
         private void CFYJ(string token, string uid, string account)
         {
-            string day = System.DateTime.Now.ToShortDateString().ToString();
+            string day = System.DateTime.Now.ToShortDateString();
             if (token != StringUtils.MD5Encode(uid + verifyKey + day))
             {
                 result = "0:发送邮件失败！数据校验失败";
@@ -791,7 +791,7 @@ namespace XF_Web_Concise
                     //成功
                     SendEmailWS.sendemail_ws wsObj = new SendEmailWS.sendemail_ws();
                     wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["EmailUrl"].ToString();
-                    string day = System.DateTime.Now.ToShortDateString().ToString();
+                    string day = System.DateTime.Now.ToShortDateString();
                     string url = System.Configuration.ConfigurationManager.AppSettings["SitePath"] +
                         "registerActivity.aspx?uid=" + uid + "&token=" + StringUtils.MD5Encode(uid + verifyKey + day);
                     String str = formatActivityString(account, url);
@@ -852,7 +852,7 @@ namespace XF_Web_Concise
                     sql = "insert into e_user(user_id,user_name,user_pwd,email,soft_type) values('" + escapeSql(uid) + "','','" + escapeSql(_pwd) + "','" + escapeSql(account) + "','EXT')";
                     db.RunSql(sql);
 
-                    string day = System.DateTime.Now.ToShortDateString().ToString();
+                    string day = System.DateTime.Now.ToShortDateString();
                     string returnUrl = "RegisterOk.aspx?";
                     returnUrl += "uid=" + uid;
                     returnUrl += "&account=" + account;
@@ -948,7 +948,7 @@ namespace XF_Web_Concise
         }
         private void CFFJMMYJ(string email, string ekey)
         {
-            string day = System.DateTime.Now.ToShortDateString().ToString();
+            string day = System.DateTime.Now.ToShortDateString();
             if (ekey != StringUtils.MD5Encode(email + verifyKey + day))
             {
                 result = "0:发送邮件失败,数据校验失败";

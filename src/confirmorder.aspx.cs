@@ -54,7 +54,7 @@ namespace XF_Web_Concise
 
         private void ParamsCheck()
         {
-            paysign = Request.Params["paysign"] != null ? Request.Params["paysign"].ToString() : "";
+            paysign = Request.Params["paysign"] != null ? Request.Params["paysign"] : "";
             if (paysign == "")
             {
                 Response.Redirect("~/choosecertificate.aspx");
@@ -78,7 +78,7 @@ namespace XF_Web_Concise
             if (paysign == "collection") colFee = handlingFee * picInfoDic.Count;
             if (paysign == "s_print_deal" && Request.Params["dealtype"] == "1")
             {
-                dealtype = Request.Params["dealtype"].ToString();
+                dealtype = Request.Params["dealtype"];
                 colFee = addFee;
             }
             interfacePath = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
@@ -132,7 +132,7 @@ namespace XF_Web_Concise
                         dt.Rows[0]["seq_id"].ToString());
                     }
                 }
-                string uemail = Request.Params["upload_email"] != null ? Request.Params["upload_email"].ToString() : "";
+                string uemail = Request.Params["upload_email"] != null ? Request.Params["upload_email"] : "";
                 String str = "^[0-9\\-._a-zA-Z]{1,}@[0-9\\-._a-zA-Z]{1,}\\.[0-9\\-._a-zA-Z]{1,}$";
                 System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(str);
                 if (uemail != "" && reg.IsMatch(uemail)) defemail = uemail;

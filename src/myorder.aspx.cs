@@ -19,7 +19,7 @@ namespace XF_Web_Concise
             urlbase = Request.Url.AbsoluteUri.Substring(0, Request.Url.AbsoluteUri.LastIndexOf("/") + 1);
             base.Page_Load(sender, e);
 
-            searchPid = Request["searchpid"] != null ? Request["searchpid"].ToString() : "";
+            searchPid = Request["searchpid"] != null ? Request["searchpid"] : "";
         }
     }
 }

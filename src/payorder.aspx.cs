@@ -54,7 +54,7 @@ namespace XF_Web_Concise
                     if (Request["orderno"] != null)
                     {
                         Session["paramsStr"] = Request["orderno"];
-                        paramsArray = ((Request["orderno"]).ToString()).Split('#');
+                        paramsArray = Request["orderno"].Split('#');
                     }
                     else
                     {

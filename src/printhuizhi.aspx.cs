@@ -10,8 +10,8 @@ namespace XF_Web_Concise
         public string pcodeStr = "";
         protected void Page_Load(object sender, EventArgs e)
         {
-            string pid = Request["pid"] != null ? Request["pid"].ToString() : "";
-            string pcode = Request["pcode"] != null ? Request["pcode"].ToString() : "";
+            string pid = Request["pid"] != null ? Request["pid"] : "";
+            string pcode = Request["pcode"] != null ? Request["pcode"] : "";
             pcodeStr = "pid=" + pid + "&pcode=" + pcode;
 
 

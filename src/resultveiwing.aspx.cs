@@ -45,8 +45,8 @@ namespace XF_Web_Concise
 
         private void ParamsCheck()
         {
-            pid = Request.Params["pid"] != null ? Request["pid"].ToString() : "";
-            emailfill = Request.Params["emailfill"] != null ? Request["emailfill"].ToString() : "";
+            pid = Request.Params["pid"] != null ? Request["pid"] : "";
+            emailfill = Request.Params["emailfill"] != null ? Request["emailfill"] : "";
             if (pid == "")
             {
                 Response.Write("<script type='text/javascript'>window.location='choosecertificate.aspx';</script>");

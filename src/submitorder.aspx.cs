@@ -62,7 +62,7 @@ namespace XF_Web_Concise
 
         private void ParamsCheck()
         {
-            paysign = Request.Params["paysign"] != null ? Request.Params["paysign"].ToString() : "";
+            paysign = Request.Params["paysign"] != null ? Request.Params["paysign"] : "";
             //判断
             if (paysign == "")
             {
@@ -95,9 +95,9 @@ namespace XF_Web_Concise
             }
 
             //只有简洗冲印模式才用到， 同时只有当简洗冲印的冲印方式为回递时才使用addFee
-            if (paysign == "s_print_deal" && Convert.ToString(Request.Params["dealtype"]) == "1")
+            if (paysign == "s_print_deal" && Request.Params["dealtype"] == "1")
             {
-                dealtype = Request.Params["dealtype"].ToString();
+                dealtype = Request.Params["dealtype"];
                 colFee = addFee;
                 DEALINGFEE = addFee;
             }
@@ -280,7 +280,7 @@ namespace XF_Web_Concise
                             path = "&yen;" + handlingFee.ToString();
                     }
 
-                    if (Convert.ToString(Request.Params["dealtype"]) == "1")
+                    if (Request.Params["dealtype"] == "1")
                     {
                         path = "&yen;" + addFee.ToString();
                     }
@@ -317,7 +317,7 @@ namespace XF_Web_Concise
                         subFee += handlingFee;
                     }
 
-                    if (paysign == "s_print_deal" && Convert.ToString(Request.Params["dealtype"]) == "1")
+                    if (paysign == "s_print_deal" && Request.Params["dealtype"] == "1")
                     {
                         subFee += addFee;// 当简洗冲印的取样方式为回递时才使用
                     }
