@@ -345,7 +345,7 @@ namespace XF_Web_Concise
                 result = "0:没有该查询类型";
                 return;
             }
-            OracleDB db = null, xpdb = null, epdb = null, tmpdb = null;
+            OracleDB db = null, xpdb = null, tmpdb = null;
             DataTable dt = null, dt2 = null, dt3 = null;
             string sql = "";
             string orderno, ordertotal, ordertime, orderstatus;
@@ -1471,8 +1471,7 @@ namespace XF_Web_Concise
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 string sql = "select to_char(ordertimeaccept,'yyyy-mm-dd hh24:mi:ss') as 时间,(case order_type when '0' then '相片存储' when '1' then '相片下载' when '2' then '补打回执'  when '3' then '相片采集' when '4' then '相片冲印' when 'C' then '账户充值' when 'p' then '订单支付' when 't' then '证照添加' when 'b' then '补款' when 'd' then '退款' else '未知' end) as 操作类型, (case order_type when 'C' then '' when 'd' then '' else '-' end)||(case when amountaccept<1 then '0'||to_char(amountaccept) else to_char(amountaccept) end) as 金额 from e_pay_order where user_id='" + Session["uid"].ToString() + "' and status='1' order by ordertimeaccept desc";
-                DataTable dt = new DataTable();
-                dt = db.RunSqlGetDataTable(sql);
+                DataTable dt = db.RunSqlGetDataTable(sql);
                 result = "1:" + PrivateFun.GetTableHTML(dt, new PrivateFun.dlgGetRowHTML(PrivateFun.getRowHTMLdefault), false, "", true, true, 15);
             }
             catch
@@ -2289,8 +2288,7 @@ namespace XF_Web_Concise
                 sql = "select checked ,(case when check_result='合格' then '成功' else check_result end) as check_result,check_mode,uniquesign from u_upload_auto where picture_id='" + SqlEscape(pid) + "' and checked<>'0'";
                 try
                 {
-                    DataTable dt = new DataTable();
-                    dt = db.RunSqlGetDataTable(sql);
+                    DataTable dt = db.RunSqlGetDataTable(sql);
                     if (dt.Rows.Count > 0)
                     {
                         result = dt.Rows[0]["checked"].ToString() + ":" + dt.Rows[0]["check_result"].ToString();

@@ -51,8 +51,7 @@ namespace XF_Web_Concise
         public static byte[] getpic(string pid)
         {
             byte[] xpdata = null;
-            string tablename = "";
-            tablename = "u_xp";
+            string tablename = "u_xp";
             string sql = "";
 
             OracleDB db = null;

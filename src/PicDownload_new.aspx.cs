@@ -286,8 +286,7 @@ namespace XF_Web_Concise
             {
                 Response.End();
             }
-            string pid = "";
-            pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
+            string pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
             int sizeW = 0, sizeH = 0;
             byte[] sheet = null;//未指定访问密钥时已画好的原图
             //确认图片尺寸

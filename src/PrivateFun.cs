@@ -483,7 +483,6 @@ namespace XF_Web_Concise
             }
 
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Clear();
             if (pid2 != null)
             {
                 for (int i = 0; i < pid2.Length; i++)
@@ -680,15 +679,14 @@ namespace XF_Web_Concise
         /// <summary>
         /// 付款后固化订单数据
         /// </summary>
-        /// <param name="orderNo">订单号</param>
+        /// <param name="orderno">订单号</param>
         /// <param name="fee">订单金额</param>
         /// <param name="paytype">支付类型</param>
         /// <param name="info">支付信息</param>
         /// <param name="uid">会员ID</param>
-        public static string payResult(string orderNo, string fee, string paytype, string info, string uid)
+        public static string payResult(string orderno, string fee, string paytype, string info, string uid)
         {
             string result = "0:未知错误";
-            string orderno = orderNo;
             string sql = "";
             XF_Web_Concise.WSPhoto.Entrance ws = null;
             OracleDB db = null;
@@ -928,8 +926,7 @@ namespace XF_Web_Concise
             {
                 db = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 sql = "select 1 from u_check_info where picture_id='" + SqlStr(pid) + "' and check_result='合格'";
-                DataTable dt = new DataTable();
-                dt = db.RunSqlGetDataTable(sql);
+                DataTable dt = db.RunSqlGetDataTable(sql);
                 if (dt.Rows.Count > 0)
                 {
                     result = "1:成功";

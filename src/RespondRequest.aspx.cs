@@ -9,12 +9,6 @@ namespace XF_Web_Concise
     {
         #region 定义属性
 
-        public RespondRequest()
-        {
-            result = "";
-            uid = "";
-        }
-
         /// <summary>
         /// 返回执行结果
         /// </summary>
@@ -158,16 +152,6 @@ namespace XF_Web_Concise
 
             Response.Write(result);
             Response.End();
-        }
-        private void HQSJM()
-        {
-            try
-            {
-            }
-            catch
-            {
-                result = "";
-            }
         }
         private string escapeSql(string value)
         {
@@ -842,12 +826,6 @@ namespace XF_Web_Concise
                     string uid = "";
                     sql = "select seq_espace_uid.nextval from dual";
                     uid = db.RunSqlGetDataTable(sql).Rows[0][0].ToString();
-                    string regIp = "";
-                    try
-                    {
-                        regIp = Context.Request.UserHostAddress;
-                    }
-                    catch { }
                     string _pwd = pwd.ToUpper();
                     sql = "insert into e_user(user_id,user_name,user_pwd,email,soft_type) values('" + escapeSql(uid) + "','','" + escapeSql(_pwd) + "','" + escapeSql(account) + "','EXT')";
                     db.RunSql(sql);
@@ -1005,7 +983,6 @@ namespace XF_Web_Concise
 
             try
             {
-                string httpHost = HttpContext.Current.Request.Url.Host;
                 wsObj = new SendMessage.WSIF();
                 wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["smsUrl"].ToString();
                 db = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
@@ -1161,7 +1138,6 @@ namespace XF_Web_Concise
             {
                 string _email = PrivateFun.Filter(email);
                 string _phone = PrivateFun.Filter(phone);
-                string _text = PrivateFun.Filter(text);
                 if ((_email == "" && _phone == "") || text == "")
                 {
                     result = "1:感谢您的宝贵意见";

@@ -66,8 +66,7 @@ namespace XF_Web_Concise
             try
             {
                 DB = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                string sql = "";
-                sql = "select ct.mc,ci.czdz,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as scsj from u_check_info ci,u_cert_type ct where ci.zjlx=ct.dm and ci.picture_id='" + pid.Replace("'", "''") + "'";
+                string sql = "select ct.mc,ci.czdz,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as scsj from u_check_info ci,u_cert_type ct where ci.zjlx=ct.dm and ci.picture_id='" + pid.Replace("'", "''") + "'";
                 DataTable dt = null;
                 dt = DB.RunSqlGetDataTable(sql);
                 if (!(dt.Rows.Count > 0))

@@ -10,7 +10,7 @@ namespace XF_Web_Concise
 {
     public partial class myorder : basepage
     {
-        public string loadingStr = "<script type='text/javascript'>document.write('<table id=\"loadtable\"><tr><td><img src=\"css/images/pub/loading.gif\" /><p>加载中...</p></td></tr></table><style>#loadtable{height:";
+        public string loadingStr = PrivateFun.str_loading;
         public string urlbase = "";
         public string searchPid = "";
 

@@ -14,9 +14,7 @@ namespace XF_Web_Concise
     {
         public string order_no = "", email = "", receiveHTML = "";
         public string re_box_visible = "block", e_box_visible = "none";
-        public string loading_str = "<script type='text/javascript'>document.write('<table id=\"loadtable\"><tr>"
-                      + "<td><img src=\"css/images/pub/loading.gif\" /><p>加载中...</p></td></tr></table>"
-                      + "<style>#loadtable{height:";
+        public string loading_str = PrivateFun.str_loading;
         public string pointStyle = "", arrowStyle = "", submitStr = "", payStr = "", downStr = "";
         public string remarks = "", exp_num = "", exp_company = "";
         protected HtmlGenericControl exp_cID, exp_nID;

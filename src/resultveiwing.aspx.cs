@@ -71,8 +71,7 @@ namespace XF_Web_Concise
 
 
                 odb_XFDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                string sqlStr = "";
-                sqlStr = "select u.czdz as 城市, c.mc as 证件类型,u.zjlx as 证件代码  from  u_upload_auto u,u_cert_type c where u.zjlx=c.dm and  u.picture_id='" + SqlEsc(pid) + "'";
+                string sqlStr = "select u.czdz as 城市, c.mc as 证件类型,u.zjlx as 证件代码  from  u_upload_auto u,u_cert_type c where u.zjlx=c.dm and  u.picture_id='" + SqlEsc(pid) + "'";
                 dt = odb_XFDB.RunSqlGetDataTable(sqlStr);
                 if (dt.Rows.Count > 0)
                 {
@@ -151,8 +150,7 @@ namespace XF_Web_Concise
             {
                 odb_XFDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 string sqlStr = "select '' as 全选,u.picture_id as 相片信息,'' as \"技术服务费(张)\",'' as 冲印服务,'' as \"冲印服务费(版)\",'' as 小计,c.mc as 操作 from u_upload_auto u,u_cert_type c where u.zjlx=c.dm   and u.picture_id " + picInfoStr + " order by upload_time asc";
-                DataTable dt = new DataTable();
-                dt = odb_XFDB.RunSqlGetDataTable(sqlStr);
+                DataTable dt = odb_XFDB.RunSqlGetDataTable(sqlStr);
                 if (dt.Rows.Count < picInfoArr.Length)
                 {
                     odb_XFBYDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
