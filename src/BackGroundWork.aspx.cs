@@ -88,8 +88,8 @@ namespace XF_Web_Concise
                         {
                             dt = db.RunSqlGetDataTable(sql);
                             string oldEmail = Convert.ToString(dt.Rows[0]["email"]);
-                            string parten = @"^[0-9\-._a-zA-Z]{1,}@[0-9\-._a-zA-Z]{1,}\.[0-9\-._a-zA-Z]{1,}$";
-                            Regex re = new Regex(parten);
+                            string pattern = @"^[0-9\-._a-zA-Z]{1,}@[0-9\-._a-zA-Z]{1,}\.[0-9\-._a-zA-Z]{1,}$";
+                            Regex re = new Regex(pattern);
                             if (oldEmail == "" || !re.IsMatch(oldEmail))
                             {
                                 sql = "update e_user set email='" + SqlEscape(email) + "' where user_id='" + SqlEscape(uid) + "'";
@@ -360,8 +360,8 @@ namespace XF_Web_Concise
                     if (db.RunSqlGetDataTable(sql).Rows.Count > 0)
                     {
                         string userType = "phone";
-                        string parten = @"^1[0-9]{10}$";
-                        Regex re = new Regex(parten);
+                        string pattern = @"^1[0-9]{10}$";
+                        Regex re = new Regex(pattern);
                         if (!re.IsMatch(sArray[2]))
                         {
                             userType = "email";
@@ -1279,7 +1279,7 @@ namespace XF_Web_Concise
             string imgInfo = "";
             string opButtonHTML = "";
             string updiv = "";
-            string vCodeSrting = "";
+            string vCodeString = "";
             string paySignStr = "";
             string info = dr[0].ToString();
             iArray = info.Split('#');
@@ -1287,7 +1287,7 @@ namespace XF_Web_Concise
             string vcode = StringUtils.MD5Encode(iArray[0] + "PHOTO_RECEIPT_KEY");
 
             updiv = dr["操作"].ToString().Split('#')[0];
-            vCodeSrting = dr["操作"].ToString().Split('#')[1];
+            vCodeString = dr["操作"].ToString().Split('#')[1];
             paySignStr = dr["操作"].ToString().Split('#')[2];
             for (int i = 0; i < dr.ItemArray.Length; i++)
             {
@@ -1351,7 +1351,7 @@ namespace XF_Web_Concise
                             opButtonHTML = "";
                             if (updiv == "ok")
                             {
-                                if (vCodeSrting == "04")
+                                if (vCodeString == "04")
                                 {
                                     if (iArray[0].Substring(0, 2) != "ZH")
                                     {
@@ -1653,7 +1653,7 @@ namespace XF_Web_Concise
                     sb.Append("<div>" + content + "</div>");
                     sb.Append("</div>");
                 }
-                sb.Append("<div style='width:900px;'><a href='javascript:Comfirm();' class='colorbtn saveAdBtn' style='display:block;'>确定</a></div>");
+                sb.Append("<div style='width:900px;'><a href='javascript:Confirm();' class='colorbtn saveAdBtn' style='display:block;'>确定</a></div>");
                 result = "1:" + sb.ToString();
             }
             catch
@@ -1755,7 +1755,7 @@ namespace XF_Web_Concise
         }
 
         //参与调查
-        private void InsSuggestion(string an, string channel, string chooseR, string satisfaction, string serviceTime, string service, string problemList, string improveList)
+        private void InsSuggestion(string answer, string channel, string chooseR, string satisfaction, string serviceTime, string service, string problemList, string improveList)
         {
             OracleDB db = null;
             string sql = "";
@@ -1765,7 +1765,7 @@ namespace XF_Web_Concise
                 sql = "select seq_torlatec_sn.nextval from dual";
                 string seqid = System.DateTime.Now.ToString("yyyyMMdd") + db.RunSqlGetDataTable(sql).Rows[0][0].ToString();
 
-                an = PrivateFun.ReplaceSpecialChar(an);
+                answer = PrivateFun.ReplaceSpecialChar(answer);
                 channel = PrivateFun.ReplaceSpecialChar(channel);
                 chooseR = PrivateFun.ReplaceSpecialChar(chooseR);
                 satisfaction = PrivateFun.ReplaceSpecialChar(satisfaction);
@@ -1783,7 +1783,7 @@ namespace XF_Web_Concise
                     improveList = improveList.Replace(",", "");
                 }
                 else { improveList = ""; }
-                sql = "insert into torlatec_survey (seqid,user_id,answer,channel,choosereason,discontent,serviceneed,problemlist,improvelist,servicetime) values('" + seqid + "','" + userID + "','" + an + "','" + channel + "','" + chooseR + "','" + satisfaction + "','" + service + "','" + problemList + "','" + improveList + "','" + serviceTime + "')";
+                sql = "insert into torlatec_survey (seqid,user_id,answer,channel,choosereason,discontent,serviceneed,problemlist,improvelist,servicetime) values('" + seqid + "','" + userID + "','" + answer + "','" + channel + "','" + chooseR + "','" + satisfaction + "','" + service + "','" + problemList + "','" + improveList + "','" + serviceTime + "')";
                 db.RunSql(sql);
                 result = "1:保存成功";
             }
@@ -1918,13 +1918,13 @@ namespace XF_Web_Concise
                 string gotoURL = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
                 string photoUrl = gotoURL + "showtemplate.aspx?pid=" + Pid + "&vcode=" + vcode + "&width=210&height=125";
                 string huizhiUrl = gotoURL + "huizhithumbnail.aspx?pid=" + Pid + "&vcode=" + vcode + "&width=210&height=125"; ;
-                string conteStr = "<p>图 像 号：" + Pid + "</p>" +
+                string contentStr = "<p>图 像 号：" + Pid + "</p>" +
                   "<p>采集时间：" + dt.Rows[0]["采集时间"] + "</p>" +
                   "<p>证件类型：" + dt.Rows[0]["证件名称"] + "</p>" +
                   "<p>回执有效期：至:" + dt.Rows[0]["有效期"] + "</p>";
                 string tempUrl = "PrintTemplate.aspx?pid=" + Pid + "&vcode=" + vcode;
                 string printurl = gotoURL + "huizhi.aspx?pid=" + Pid + "&pcode=" + vcode; 
-                result = "1:" + Pid + "#" + photoUrl + "#" + huizhiUrl + "#" + conteStr + "#" + tempUrl + "#" + printurl;
+                result = "1:" + Pid + "#" + photoUrl + "#" + huizhiUrl + "#" + contentStr + "#" + tempUrl + "#" + printurl;
             }
             catch (Exception ex)
             {
@@ -2310,7 +2310,7 @@ namespace XF_Web_Concise
                         result = "3:系统正在处理中，请稍候...";
                     }
 
-                    string o_func = result.Substring(0, 1);
+                    string resultCode = result.Substring(0, 1);
                     string uniqueSign = "";
                     if (dt.Rows.Count > 0)
                         uniqueSign = dt.Rows[0]["uniquesign"].ToString();
@@ -2320,7 +2320,7 @@ namespace XF_Web_Concise
                     else
                         aList = new ArrayList(Request.Cookies["uniquesign"].Value.Split('#'));
                     HttpCookie sCookie;
-                    if (o_func == "2")
+                    if (resultCode == "2")
                     {
                         sCookie = new HttpCookie("uniquesign");
                         if (aList != null && aList.Count > 0)
@@ -2341,7 +2341,7 @@ namespace XF_Web_Concise
                         sCookie.Expires = DateTime.Now.AddDays(3);
                         Response.Cookies.Add(sCookie);
                     }
-                    else if (o_func == "1" || o_func == "4")
+                    else if (resultCode == "1" || resultCode == "4")
                     {
                         if (!string.IsNullOrEmpty(uniqueSign) && aList != null && aList.Contains(uniqueSign))
                         {

@@ -367,7 +367,7 @@ namespace XF_Web_Concise
 
             if (targetSizeW < oldImage.Width || targetSizeH < oldImage.Height)
             {
-                System.Drawing.Image __initImage = System.Drawing.Image.FromStream(new MemoryStream(imageFile));
+                System.Drawing.Image initImage = System.Drawing.Image.FromStream(new MemoryStream(imageFile));
 
                 //原始图片写到画布上
                 Bitmap newImage = new Bitmap(maxW, maxH, PixelFormat.Format24bppRgb);
@@ -376,14 +376,14 @@ namespace XF_Web_Concise
                 canvas.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 canvas.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 canvas.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
-                canvas.DrawImage(__initImage, new Rectangle(0, 0, maxW, maxH), 0, 0, oldImage.Width, oldImage.Height, GraphicsUnit.Pixel);
+                canvas.DrawImage(initImage, new Rectangle(0, 0, maxW, maxH), 0, 0, oldImage.Width, oldImage.Height, GraphicsUnit.Pixel);
 
                 //save
                 MemoryStream ms = new MemoryStream();
                 newImage.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                 oldImage.Dispose();
-                __initImage.Dispose();
+                initImage.Dispose();
                 newImage.Dispose();
                 canvas.Dispose();
 

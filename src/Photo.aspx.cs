@@ -75,7 +75,7 @@ namespace XF_Web_Concise
                 }
                 else if (rtype == "YTK")
                 {
-                    bt = ResizeImageFile2(bt, width, height);
+                    bt = ResizeImageFileToCover(bt, width, height);
                 }
                 else
                 {
@@ -99,7 +99,7 @@ namespace XF_Web_Concise
         /// <param name="targetSizeW">长图目标宽度</param>
         /// <param name="targetSizeH">宽图目标高度</param>
         /// <returns>缩略图的Stream</returns>
-        public static byte[] ResizeImageFile2(byte[] imageFile, int targetSizeW, int targetSizeH)
+        public static byte[] ResizeImageFileToCover(byte[] imageFile, int targetSizeW, int targetSizeH)
         {
             System.Drawing.Image source = System.Drawing.Image.FromStream(new MemoryStream(imageFile));
             int targetSizeovW = targetSizeW, targetSizeovH;
@@ -123,14 +123,14 @@ namespace XF_Web_Concise
                 g.PixelOffsetMode = PixelOffsetMode.HighQuality;
                 g.DrawImage(sourceshow, new Rectangle(0, 0, targetSizeovW, targetSizeovH), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel);
 
-                MemoryStream memortstream = new MemoryStream();
-                thumbnailimg.Save(memortstream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                MemoryStream memoryStream = new MemoryStream();
+                thumbnailimg.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                 source.Dispose();
                 sourceshow.Dispose();
                 thumbnailimg.Dispose();
                 g.Dispose();
-                return memortstream.ToArray();
+                return memoryStream.ToArray();
             }
             else
             {

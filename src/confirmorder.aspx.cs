@@ -90,7 +90,7 @@ namespace XF_Web_Concise
             xmldoc.Load(interFaceWebPath + "resources/configfiles/expfee.xml");
             System.Xml.XmlNode eft = xmldoc.SelectSingleNode("//expressfee");
             EXPFEE = int.Parse(eft.ChildNodes[0].Attributes["value"].Value);
-            OracleDB odb_XFDB = null, odb_XFBYDB = null;
+            OracleDB odb_XFDB = null, odb_XFBUDB = null;
             DataTable dt = null;
             string sqlStr = "";
             try
@@ -141,7 +141,7 @@ namespace XF_Web_Concise
                 dt = odb_XFDB.RunSqlGetDataTable(sqlStr);
                 if (dt.Rows.Count < picInfoArr.Length)
                 {
-                    odb_XFBYDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    odb_XFBUDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     DataTable tmpdt = null;
                     bool hasc = false;
                     foreach (string p in picInfoArr)
@@ -165,7 +165,7 @@ namespace XF_Web_Concise
                                 sqlStr = "select u.picture_id as 相片信息,c.mc as \"技术服务费(张)\",'' as \"冲印服务费(版)\",'' as 冲印数量,'' as 小计 from u_check_info_" + PrivateFun.GetPictureMonth(p) + " u,u_cert_type c where u.zjlx=c.dm and u.picture_id ='" + SqlEsc(p) + "' order by upload_time asc";
                                 try
                                 {
-                                    tmpdt = odb_XFBYDB.RunSqlGetDataTable(sqlStr);
+                                    tmpdt = odb_XFBUDB.RunSqlGetDataTable(sqlStr);
                                 }
                                 catch
                                 {
@@ -187,7 +187,7 @@ namespace XF_Web_Concise
             {
                 if (dt != null) dt.Dispose();
                 if (odb_XFDB != null) odb_XFDB.Dispose();
-                if (odb_XFBYDB != null) odb_XFBYDB.Dispose();
+                if (odb_XFBUDB != null) odb_XFBUDB.Dispose();
             }
         }
 

@@ -26,20 +26,20 @@ namespace XF_Web_Concise
                 string pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"].ToUpper());
                 string pathflag = "";
                 #region 能冲证跳转
-                OracleDB na_oracledb = null;
-                OracleDB n2_oracledb = null;
+                OracleDB db = null;
+                OracleDB xpdb = null;
                 DataTable dt = null;
                 try
                 {
-                    na_oracledb = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                    n2_oracledb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
+                    xpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
 
                     string sql = "select xpbz as 相片标志 from u_check_info where picture_id='" + pid + "'";
-                    dt = na_oracledb.RunSqlGetDataTable(sql);
+                    dt = db.RunSqlGetDataTable(sql);
                     if (!(dt.Rows.Count > 0))
                     {
                         sql = "select xpbz as 相片标志 from u_check_info_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid + "'";
-                        dt = n2_oracledb.RunSqlGetDataTable(sql);
+                        dt = xpdb.RunSqlGetDataTable(sql);
                     }
                     //旧版证照（相片标志3、4、5、7、9、d）用本站按证件类型的回执，其余跳转到回执站点
                     string xpbz = dt.Rows.Count > 0 ? dt.Rows[0]["相片标志"].ToString() : "";
@@ -62,8 +62,8 @@ namespace XF_Web_Concise
                 {
                     if (dt != null)
                         dt.Dispose();
-                    if (n2_oracledb != null) n2_oracledb.Dispose();
-                    if (na_oracledb != null) na_oracledb.Dispose();
+                    if (xpdb != null) xpdb.Dispose();
+                    if (db != null) db.Dispose();
                 }
                 #endregion
                 if (pid.Substring(0, 3) == "ZCA")

@@ -62,23 +62,23 @@ namespace XF_Web_Concise
         private void loadPicInfo() {
             // The main database is tried first; with no row, the query goes to a monthly table in
             // the backup database.
-            OracleDB DB=null;
+            OracleDB db=null;
             try
             {
-                DB = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
+                db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 string sql = "select ct.mc,ci.czdz,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as scsj from u_check_info ci,u_cert_type ct where ci.zjlx=ct.dm and ci.picture_id='" + pid.Replace("'", "''") + "'";
                 DataTable dt = null;
-                dt = DB.RunSqlGetDataTable(sql);
+                dt = db.RunSqlGetDataTable(sql);
                 if (!(dt.Rows.Count > 0))
                 {
                     // Disposed before reassigning, because the finally block only disposes the
                     // last connection.
-                    DB.Dispose();
-                    DB = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    db.Dispose();
+                    db = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     sql = "select ct.mc,ci.czdz,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as scsj from u_check_info_" + PrivateFun.GetPictureMonth(pid) + " ci,u_cert_type ct where ci.zjlx=ct.dm and ci.picture_id='" + pid.Replace("'", "''") + "'";
                     try
                     {
-                        dt = DB.RunSqlGetDataTable(sql);
+                        dt = db.RunSqlGetDataTable(sql);
                     }
                     catch { ;}
                 }
@@ -97,7 +97,7 @@ namespace XF_Web_Concise
             }
             finally
             {
-                if (DB != null) DB.Dispose();
+                if (db != null) db.Dispose();
             }
         }
     }

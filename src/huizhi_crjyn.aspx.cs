@@ -28,12 +28,12 @@ namespace XF_Web_Concise
             // The base page can end the response, so this only runs for a pid that passed its
             // checks.
             if (pid.Substring(0, 2) == "53") {
-                OracleDB DB = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
+                OracleDB db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 DataTable dt = new DataTable();
                 string sql = "";
                 try {
                     sql = "select sfzh from u_sfzh where picture_id='" + pid.Replace("'", "''") + "'";
-                    dt = DB.RunSqlGetDataTable(sql);
+                    dt = db.RunSqlGetDataTable(sql);
                     string sfzh = dt.Rows[0][0].ToString();
                     // A leading letter from C to G is dropped before the number is shown.
                     if (sfzh.Length > 1 && sfzh[0] >= 'C' && sfzh[0] <= 'G') {
@@ -45,7 +45,7 @@ namespace XF_Web_Concise
                     }
                 } catch { } finally {
                     dt.Dispose();
-                    DB.Dispose();
+                    db.Dispose();
                 }
             }
         }

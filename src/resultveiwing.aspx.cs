@@ -145,7 +145,7 @@ namespace XF_Web_Concise
             picInfoDic.Keys.CopyTo(picInfoArr, 0);
             string picInfoStr = "in ('" + string.Join("','", picInfoArr.Select(k => SqlEsc(k))) + "')";
 
-            OracleDB odb_XFDB = null, odb_XFBYDB = null;
+            OracleDB odb_XFDB = null, odb_XFBUDB = null;
             try
             {
                 odb_XFDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
@@ -153,7 +153,7 @@ namespace XF_Web_Concise
                 DataTable dt = odb_XFDB.RunSqlGetDataTable(sqlStr);
                 if (dt.Rows.Count < picInfoArr.Length)
                 {
-                    odb_XFBYDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    odb_XFBUDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     DataTable tmpdt = null;
                     bool hasc = false;
                     foreach (string p in picInfoArr)
@@ -175,7 +175,7 @@ namespace XF_Web_Concise
                             if (tmpdt.Rows.Count <= 0)
                             {
                                 sqlStr = "select '' as 全选,u.picture_id as 相片信息,'' as \"技术服务费(张)\",'' as 冲印服务,'' as \"冲印服务费(版)\",'' as 小计,c.mc as 操作 from u_check_info_" + PrivateFun.GetPictureMonth(p) + " u,u_cert_type c where u.zjlx=c.dm and u.picture_id ='" + SqlEsc(p) + "' order by upload_time asc";
-                                tmpdt = odb_XFBYDB.RunSqlGetDataTable(sqlStr);
+                                tmpdt = odb_XFBUDB.RunSqlGetDataTable(sqlStr);
                             }
                             dt.Merge(tmpdt);
                         }
@@ -191,7 +191,7 @@ namespace XF_Web_Concise
             finally
             {
                 if (odb_XFDB != null) odb_XFDB.Dispose();
-                if (odb_XFBYDB != null) odb_XFBYDB.Dispose();
+                if (odb_XFBUDB != null) odb_XFBUDB.Dispose();
             }
         }
 

@@ -78,4 +78,4 @@ function OtherGroupCheck(seq) {
         document.getElementById(['soReceiver', 'soPhone', 'soArea', 'soAddress', 'soPostcode'][i]).value = document.getElementById(f + 'Span' + seq).innerText;
     });
 }
-function Comfirm() { show('otherAd', ''); }
+function Confirm() { show('otherAd', ''); }
