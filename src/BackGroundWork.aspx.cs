@@ -247,7 +247,7 @@ namespace XF_Web_Concise
                 sql = "delete from e_pay_order where orderno='" + orderNo + "'";
                 db.RunSql(sql);
 
-                sql = "insert into e_pay_order (amount,orderno,ordertime,yyid,user_id,order_type) values('" + SqlEscape(fee.ToString()) + "','" + orderNo + "',sysdate,'','" + userID + "','C')";
+                sql = "insert into e_pay_order (amount,orderno,ordertime,yyid,user_id,order_type) values('" + SqlEscape(fee) + "','" + orderNo + "',sysdate,'','" + userID + "','C')";
                 db.RunSql(sql);
 
                 string md5Str = StringUtils.MD5Encode(orderNo + "WEB_SIDE_KEY");
@@ -387,7 +387,7 @@ namespace XF_Web_Concise
                         dt = db.RunSqlGetDataTable(sql);
 
                         DataColumn dc = new DataColumn();
-                        dc.DataType = System.Type.GetType("System.String");
+                        dc.DataType = typeof(string);
                         dc.ColumnName = "证件类型";
                         dt.Columns.Add(dc);
 
@@ -664,32 +664,32 @@ namespace XF_Web_Concise
                 DataRow dr = null;
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "相片信息";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "订单号";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "总额";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "下单时间";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "支付状态";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "操作";
                 newDt.Columns.Add(dc);
 
@@ -754,7 +754,7 @@ namespace XF_Web_Concise
                                     xyq = PrivateFun.GetPictureYxq(tempDr[k]["图像号"].ToString());
                                     int n = Convert.ToInt32(PrivateFun.GetPictureDate(tempDr[k]["图像号"].ToString()));
                                     DateTime today = DateTime.Today;
-                                    today = today.AddDays(0 - xyq);
+                                    today = today.AddDays(-xyq);
                                     if (n < Convert.ToInt32(today.ToString("yyMMdd")))
                                     {
                                         aList.Add(dt.Rows[i]["订单号"].ToString());
@@ -1108,32 +1108,32 @@ namespace XF_Web_Concise
                 DataColumn dc = null;
                 DataRow dr = null;
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "相片信息";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "采集服务费";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "冲印服务费";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "冲印数量";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "小计";
                 newDt.Columns.Add(dc);
 
                 dc = new DataColumn();
-                dc.DataType = System.Type.GetType("System.String");
+                dc.DataType = typeof(string);
                 dc.ColumnName = "操作";
                 newDt.Columns.Add(dc);
 
@@ -1614,7 +1614,7 @@ namespace XF_Web_Concise
             }
         }
 
-        //选择其他地址1
+        //选择其他地址
         private void ChooseOtherAd()
         {
             OracleDB db = null;
@@ -1883,7 +1883,7 @@ namespace XF_Web_Concise
                     sql = "select picture_id as 图像号,c.zjlx as 证件代码,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info_" + PrivateFun.GetPictureMonth(Pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
                     try
                     {
-                        dt = tmpdb.RunSqlGetDataTable(sql); ;
+                        dt = tmpdb.RunSqlGetDataTable(sql);
                         sql = "select picture_id from u_xp_" + PrivateFun.GetPictureMonth(Pid) + " where picture_id='" + SqlEscape(Pid) + "'";
                         if (!(tmpdb.RunSqlGetDataTable(sql).Rows.Count > 0))
                         {
@@ -1917,7 +1917,7 @@ namespace XF_Web_Concise
                 string vcode = StringUtils.MD5Encode(Pid + "PHOTO_RECEIPT_KEY");
                 string gotoURL = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
                 string photoUrl = gotoURL + "showtemplate.aspx?pid=" + Pid + "&vcode=" + vcode + "&width=210&height=125";
-                string huizhiUrl = gotoURL + "huizhithumbnail.aspx?pid=" + Pid + "&vcode=" + vcode + "&width=210&height=125"; ;
+                string huizhiUrl = gotoURL + "huizhithumbnail.aspx?pid=" + Pid + "&vcode=" + vcode + "&width=210&height=125";
                 string contentStr = "<p>图 像 号：" + Pid + "</p>" +
                   "<p>采集时间：" + dt.Rows[0]["采集时间"] + "</p>" +
                   "<p>证件类型：" + dt.Rows[0]["证件名称"] + "</p>" +
@@ -2077,8 +2077,7 @@ namespace XF_Web_Concise
                         PhCheckResult(Request.QueryString["pid"]);
                         break;
                     case "GNO":
-                        string pay_channel = "14";
-                        string preOrderID = pay_channel;
+                        string preOrderID = "14";
                         GenerateOrderNo(Request.QueryString["info"], Request["paysign"], preOrderID);
                         break;
                     case "FKQR":
@@ -2188,8 +2187,6 @@ namespace XF_Web_Concise
                 string[] strArray = info.Split('#');//拆分数据
                 string softType = "2"; //互联网
                 string clientName = "WEB";
-                string preOrderId = preOrderID;
-                string user_id = userID;
                 string email = "";
                 string phone = "";
                 string receiver = "";
@@ -2228,9 +2225,9 @@ namespace XF_Web_Concise
                 xmlDoc.SelectSingleNode("//body/checkcode").InnerText = chkcode;
                 xmlDoc.SelectSingleNode("//body/softtype").InnerText = softType;
                 xmlDoc.SelectSingleNode("//body/clientname").InnerText = clientName;
-                xmlDoc.SelectSingleNode("//body/preorderid").InnerText = preOrderId;
+                xmlDoc.SelectSingleNode("//body/preorderid").InnerText = preOrderID;
                 xmlDoc.SelectSingleNode("//body/paysign").InnerText = paysign;
-                xmlDoc.SelectSingleNode("//body/user_id").InnerText = user_id;
+                xmlDoc.SelectSingleNode("//body/user_id").InnerText = userID;
                 xmlDoc.SelectSingleNode("//body/email").InnerText = email;
                 xmlDoc.SelectSingleNode("//body/phone").InnerText = phone;
                 xmlDoc.SelectSingleNode("//body/receiver").InnerText = receiver;
