@@ -437,7 +437,7 @@ namespace XF_Web_Concise
                 }
 
                 string pid = PrivateFun.ReplaceSpecialChar(sArray[1]).ToUpper();
-                int year = PrivateFun.GetPictureYxq(pid);
+                int validDays = PrivateFun.GetPictureYxq(pid);
                 if (pid.Substring(0, 3).ToUpper() == "ZCB")
                 {
                     result = "0:抱歉！我的幸福相馆尚未提供四川驾驶证的查询服务";
@@ -452,13 +452,13 @@ namespace XF_Web_Concise
                         return;
                     }
                 }
-                sql = "select picture_id,t.mc,to_char(check_time,'yyyy-mm-dd hh24:mi:ss'), to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') ,'' ,c.xpbz as bzw from  u_check_info c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + pid + "' and c.checked='1' and c.check_mode='0'";
+                sql = "select picture_id,t.mc,to_char(check_time,'yyyy-mm-dd hh24:mi:ss'), to_char(check_time+" + validDays.ToString() + ",'yyyy-mm-dd') ,'' ,c.xpbz as bzw from  u_check_info c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + pid + "' and c.checked='1' and c.check_mode='0'";
                 dt = db.RunSqlGetDataTable(sql);
 
                 if (!(dt.Rows.Count > 0))
                 {
                     tmpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                    sql = "select picture_id,t.mc,to_char(check_time,'yyyy-mm-dd hh24:mi:ss'), to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') ,'',c.xpbz as bzw from  u_check_info_" + PrivateFun.GetPictureMonth(pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + pid + "' and c.checked='1' and c.check_mode='0'";
+                    sql = "select picture_id,t.mc,to_char(check_time,'yyyy-mm-dd hh24:mi:ss'), to_char(check_time+" + validDays.ToString() + ",'yyyy-mm-dd') ,'',c.xpbz as bzw from  u_check_info_" + PrivateFun.GetPictureMonth(pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + pid + "' and c.checked='1' and c.check_mode='0'";
                     try
                     {
                         dt = tmpdb.RunSqlGetDataTable(sql);
@@ -478,7 +478,7 @@ namespace XF_Web_Concise
                 {
                     int n = Convert.ToInt32(PrivateFun.GetPictureDate(pid));
                     DateTime today = DateTime.Today;
-                    today = today.AddDays(0 - year);
+                    today = today.AddDays(-validDays);
                     if (n < Convert.ToInt32(today.ToString("yyMMdd")))
                     {
                         result = "0:该相片已过期";
@@ -693,8 +693,8 @@ namespace XF_Web_Concise
                 dc.ColumnName = "操作";
                 newDt.Columns.Add(dc);
 
-                ArrayList aList = new ArrayList();
-                ArrayList bList = new ArrayList();
+                ArrayList expiredOrders = new ArrayList();
+                ArrayList checkedOrders = new ArrayList();
                 int xyq = 0;
 
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -741,7 +741,7 @@ namespace XF_Web_Concise
                         newDt.Rows[rowCount]["总额"] = dt.Rows[i]["总额"].ToString();
                         newDt.Rows[rowCount]["下单时间"] = dt.Rows[i]["下单时间"].ToString();
                         newDt.Rows[rowCount]["支付状态"] = dt.Rows[i]["支付状态"].ToString();
-                        if (!bList.Contains(dt.Rows[i]["订单号"].ToString()))
+                        if (!checkedOrders.Contains(dt.Rows[i]["订单号"].ToString()))
                         {
                             DataRow[] tempDr = dt1.Select("订单号='" + dt.Rows[i]["订单号"].ToString() + "'");
                             for (int k = 0; k < tempDr.Length; k++)
@@ -757,14 +757,14 @@ namespace XF_Web_Concise
                                     today = today.AddDays(-xyq);
                                     if (n < Convert.ToInt32(today.ToString("yyMMdd")))
                                     {
-                                        aList.Add(dt.Rows[i]["订单号"].ToString());
+                                        expiredOrders.Add(dt.Rows[i]["订单号"].ToString());
                                         break;
                                     }
                                 }
                             }
-                            bList.Add(dt.Rows[i]["订单号"].ToString());
+                            checkedOrders.Add(dt.Rows[i]["订单号"].ToString());
                         }
-                        if (aList.Contains(dt.Rows[i]["订单号"].ToString()))
+                        if (expiredOrders.Contains(dt.Rows[i]["订单号"].ToString()))
                         {
                             newDt.Rows[rowCount]["支付状态"] = newDt.Rows[rowCount]["支付状态"] + "#已过期";
                         }
@@ -1143,7 +1143,7 @@ namespace XF_Web_Concise
                 double PFee = 0;
                 double AFee = 0;
                 double total = 0;
-                double surplus = 0;
+                double quantity = 0;
                 double freeCount = 0;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -1156,7 +1156,7 @@ namespace XF_Web_Concise
                         PFee = 5;
                         AFee = 2;
                     }
-                    surplus = dt.Rows[i]["数量"].ToString() != "0" ? Convert.ToDouble(dt.Rows[i]["数量"]) : 0;
+                    quantity = dt.Rows[i]["数量"].ToString() != "0" ? Convert.ToDouble(dt.Rows[i]["数量"]) : 0;
                     freeCount = Convert.ToDouble(dt.Rows[i]["免费版数"]);
                     dcost = 0;
                     sql = "select c.mc as 证件类型,to_char(u.check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间 from u_upload_auto u,u_cert_type c where u.zjlx=c.dm and ((u.checked='1' and u.check_mode='0') or check_result='预审合格') and u.picture_id='" + dt.Rows[i]["图像号"].ToString() + "' order by u.upload_time desc";
@@ -1196,13 +1196,13 @@ namespace XF_Web_Concise
                     newDt.Rows.Add(dr);
                     newDt.Rows[rowCount]["相片信息"] = dt.Rows[i]["图像号"].ToString() + "#" + ac_time + "#" + ac_cert;
                     newDt.Rows[rowCount]["冲印服务费"] = "-";
-                    if (surplus > 0 && (surplus - freeCount) > 0)
+                    if (quantity > 0 && (quantity - freeCount) > 0)
                     {
-                        newDt.Rows[rowCount]["冲印服务费"] = (surplus - freeCount) * PFee;
-                        dcost = (surplus - freeCount) * PFee;
+                        newDt.Rows[rowCount]["冲印服务费"] = (quantity - freeCount) * PFee;
+                        dcost = (quantity - freeCount) * PFee;
                     }
 
-                    newDt.Rows[rowCount]["冲印数量"] = surplus != 0 ? surplus.ToString() : "-";
+                    newDt.Rows[rowCount]["冲印数量"] = quantity != 0 ? quantity.ToString() : "-";
                     if (dt.Rows[i]["服务类型"].ToString() == "01")
                     {
                         newDt.Rows[rowCount]["采集服务费"] = CFee;
@@ -1211,17 +1211,17 @@ namespace XF_Web_Concise
                     else if (dt.Rows[i]["服务类型"].ToString() == "02")
                     {
                         newDt.Rows[rowCount]["采集服务费"] = "-";
-                        total = surplus * PFee;
+                        total = quantity * PFee;
                     }
                     else if (dt.Rows[i]["服务类型"].ToString() == "03")
                     {
                         newDt.Rows[rowCount]["采集服务费"] = AFee;
-                        total = AFee + surplus * PFee;
+                        total = AFee + quantity * PFee;
                     }
                     else if (dt.Rows[i]["服务类型"].ToString() == "04")
                     {
                         newDt.Rows[rowCount]["采集服务费"] = "-";
-                        total = surplus * PFee;
+                        total = quantity * PFee;
                     }
                     else
                     {
@@ -1278,17 +1278,17 @@ namespace XF_Web_Concise
             string dateTimeStr = "";
             string imgInfo = "";
             string opButtonHTML = "";
-            string updiv = "";
-            string vCodeString = "";
-            string paySignStr = "";
+            string statusStr = "";
+            string serviceType = "";
+            string orderno = "";
             string info = dr[0].ToString();
             iArray = info.Split('#');
             string gotoURL = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
             string vcode = StringUtils.MD5Encode(iArray[0] + "PHOTO_RECEIPT_KEY");
 
-            updiv = dr["操作"].ToString().Split('#')[0];
-            vCodeString = dr["操作"].ToString().Split('#')[1];
-            paySignStr = dr["操作"].ToString().Split('#')[2];
+            statusStr = dr["操作"].ToString().Split('#')[0];
+            serviceType = dr["操作"].ToString().Split('#')[1];
+            orderno = dr["操作"].ToString().Split('#')[2];
             for (int i = 0; i < dr.ItemArray.Length; i++)
             {
                 if (i == 0)//如果是证件信息列则处理
@@ -1310,7 +1310,7 @@ namespace XF_Web_Concise
                     {
                         pDVHTML = "padding-top:10px";
                     }
-                    if (updiv == "ok")
+                    if (statusStr == "ok")
                     {
                         HTML += "<td class='pitd'><div style='width:295px;diaplay:table-cell;'><div onmouseover='javascript:showPicTip(\"" + iArray[0] + "\",this);' onmouseout='javascript:hidePicTip();' url='" + gotoURL + "showphoto.aspx?pid=" + iArray[0] + "&vcode=" + vcode + "&ptype=getphoto'>" + imgInfo + "</div><div style='width:200px;" + pDVHTML + "'><p>图像号：" + iArray[0] + "</p><p>采集时间：" + iArray[1] + "</p><p>证件类型：" + iArray[2] + "</p>";
                     }
@@ -1349,15 +1349,15 @@ namespace XF_Web_Concise
                         else
                         {
                             opButtonHTML = "";
-                            if (updiv == "ok")
+                            if (statusStr == "ok")
                             {
-                                if (vCodeString == "04")
+                                if (serviceType == "04")
                                 {
                                     if (iArray[0].Substring(0, 2) != "ZH")
                                     {
-                                        opButtonHTML = "<a href='javascript:PayDealingFee(\"" + paySignStr + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn blue'>打印回执</a>";
+                                        opButtonHTML = "<a href='javascript:PayDealingFee(\"" + orderno + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn blue'>打印回执</a>";
                                     }
-                                    opButtonHTML += "<a href='javascript:PayDealingFee(\"" + paySignStr + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn green'>下载相片</a>" + "<a href='javascript:PayDealingFee(\"" + paySignStr + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn purple'>下载模版</a>";
+                                    opButtonHTML += "<a href='javascript:PayDealingFee(\"" + orderno + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn green'>下载相片</a>" + "<a href='javascript:PayDealingFee(\"" + orderno + "\",\"" + iArray[0] + "\");' class='colorbtn opbtn purple'>下载模版</a>";
                                 }
                                 else
                                 {
@@ -1870,17 +1870,17 @@ namespace XF_Web_Concise
             string sql = "";
             try
             {
-                int year = PrivateFun.GetPictureYxq(Pid);
+                int validDays = PrivateFun.GetPictureYxq(Pid);
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
                 tmpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                sql = "select picture_id as 图像号,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
+                sql = "select picture_id as 图像号,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + validDays.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
 
                 dt = db.RunSqlGetDataTable(sql);
                 if (!(dt.Rows.Count > 0))//如果没有新的 则检索旧的
                 {
                     tmpdb.Dispose();
                     tmpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                    sql = "select picture_id as 图像号,c.zjlx as 证件代码,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + year.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info_" + PrivateFun.GetPictureMonth(Pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
+                    sql = "select picture_id as 图像号,c.zjlx as 证件代码,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + validDays.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info_" + PrivateFun.GetPictureMonth(Pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
                     try
                     {
                         dt = tmpdb.RunSqlGetDataTable(sql);
@@ -1908,7 +1908,7 @@ namespace XF_Web_Concise
                 }
                 int n = Convert.ToInt32(PrivateFun.GetPictureDate(Pid));
                 DateTime today = DateTime.Today;
-                today = today.AddDays(0 - year);
+                today = today.AddDays(-validDays);
                 if (n < Convert.ToInt32(today.ToString("yyMMdd")))
                 {
                     result = "0:您的电子相片已过期";
@@ -2019,7 +2019,7 @@ namespace XF_Web_Concise
         }
 
         //修改密码
-        private void ChagnePassWord(string oldPwd, string newPwd)
+        private void ChangePassword(string oldPwd, string newPwd)
         {
             OracleDB db = null;
             string sql = "";
@@ -2127,7 +2127,7 @@ namespace XF_Web_Concise
                         DelAddress(Request["seq_id"]);
                         break;
                     case "PWDCHANGE":
-                        ChagnePassWord(Request["oldpwd"], Request["newpwd"]);
+                        ChangePassword(Request["oldpwd"], Request["newpwd"]);
                         break;
                     case "PERINFOCHECK":
                         PerInfoCheck(Request["cType"], Request["pVal"]);
@@ -2180,10 +2180,10 @@ namespace XF_Web_Concise
             try
             {
                 string funType = "GenerateOrder";
-                string sSql = "<?xml version=\"1.0\" encoding=\"gb2312\" ?><request><head><type>" + funType + "</type><soft>web</soft><info></info></head><body><checkcode></checkcode><softtype></softtype><clientname></clientname><preorderid></preorderid><paysign></paysign><user_id></user_id><email></email><phone></phone><receiver></receiver><to_area></to_area><to_address></to_address><ismail></ismail><postcode></postcode><mailfee></mailfee><remarks></remarks><total_money></total_money><status></status><picturelist></picturelist></body></request>";
+                string requestXml = "<?xml version=\"1.0\" encoding=\"gb2312\" ?><request><head><type>" + funType + "</type><soft>web</soft><info></info></head><body><checkcode></checkcode><softtype></softtype><clientname></clientname><preorderid></preorderid><paysign></paysign><user_id></user_id><email></email><phone></phone><receiver></receiver><to_area></to_area><to_address></to_address><ismail></ismail><postcode></postcode><mailfee></mailfee><remarks></remarks><total_money></total_money><status></status><picturelist></picturelist></body></request>";
 
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(sSql);
+                xmlDoc.LoadXml(requestXml);
                 string[] strArray = info.Split('#');//拆分数据
                 string softType = "2"; //互联网
                 string clientName = "WEB";
@@ -2259,10 +2259,10 @@ namespace XF_Web_Concise
                 string code = xDoc.SelectSingleNode("//head/code").InnerText;
                 string resmsg = xDoc.SelectSingleNode("//head/result").InnerText;
                 string orderno = xDoc.SelectSingleNode("//body/order_no").InnerText;
-                string paynoorderno = xDoc.SelectSingleNode("//body/pay_no").InnerText;
+                string payno = xDoc.SelectSingleNode("//body/pay_no").InnerText;
                 if (code == "1")
                 {
-                    result = "1:" + orderno + "#" + paynoorderno + "#" + StringUtils.MD5Encode(orderno + paynoorderno + "WEB_SIDE_KEY").ToUpper();
+                    result = "1:" + orderno + "#" + payno + "#" + StringUtils.MD5Encode(orderno + payno + "WEB_SIDE_KEY").ToUpper();
                 }
                 else
                     throw new Exception(resmsg);
