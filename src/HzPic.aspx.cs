@@ -50,7 +50,7 @@ namespace XF_Web_Concise
 
             string sql = "";
             OracleDB db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-            OracleDB dbUn = null;
+            OracleDB xpdb = null;
             DataTable dt = null;
 
             //标准照特殊处理
@@ -85,14 +85,14 @@ namespace XF_Web_Concise
                 dt = db.RunSqlGetDataTable(sql);
                 if (dt.Rows.Count <= 0)
                 {
-                    dbUn = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    xpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     sql = "select x.xp,c.zjlx,c.czdz,to_char(c.check_time,'yyyy-mm-dd hh24:mi:ss') as cjsj,c.xpbz from "
                     + picTableName + "_" + PrivateFun.GetPictureMonth(picture_id) 
                     + " x,u_check_info_" + PrivateFun.GetPictureMonth(picture_id) + " c where x.picture_id=c.picture_Id and "
                     + " x.picture_id='" + SqlText(picture_id) + "'";
                     try
                     {
-                        dt = dbUn.RunSqlGetDataTable(sql);
+                        dt = xpdb.RunSqlGetDataTable(sql);
                     }
                     catch { }
                 }
@@ -171,25 +171,24 @@ namespace XF_Web_Concise
                                     .Replace("$cjsj$", date).Replace("$sfzmhm$", zjhm);
                                 if (xpbz != "3" && xpbz != "4" && xpbz != "5" && xpbz!="7" && xpbz!="9")
                                 {
-                                    DataTable dtunitinfo = new DataTable();
                                     sql = "select user_id from u_check_info where picture_id='"+SqlText(picture_id)+"'";
-                                    dtunitinfo = db.RunSqlGetDataTable(sql);
+                                    DataTable dtunitinfo = db.RunSqlGetDataTable(sql);
                                     if (dtunitinfo.Rows.Count <= 0)
                                     {
-                                        if (dbUn == null)
+                                        if (xpdb == null)
                                         {
-                                            dbUn = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                                            xpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                                         }
                                         sql = "select user_id from u_check_info_" + PrivateFun.GetPictureMonth(picture_id)
                                     + " where picture_id='" + SqlText(picture_id) + "'";
                                         try
                                         {
-                                            dtunitinfo = dbUn.RunSqlGetDataTable(sql);
+                                            dtunitinfo = xpdb.RunSqlGetDataTable(sql);
                                         }
                                         catch { }
                                     }
                                     string tel = "xxxxxxx";
-                                    string Unit = "xxxxxxx";
+                                    string unit = "xxxxxxx";
                                     if (dtunitinfo.Rows.Count > 0)
                                     {
                                         sql = "select tel_num,unit_name from u_user where user_id='" + SqlText(dtunitinfo.Rows[0]["user_id"].ToString()) + "'";
@@ -197,10 +196,10 @@ namespace XF_Web_Concise
                                         if (dtunitinfo.Rows.Count > 0)
                                         {
                                             tel = dtunitinfo.Rows[0]["tel_num"].ToString();
-                                            Unit = dtunitinfo.Rows[0]["unit_name"].ToString();
+                                            unit = dtunitinfo.Rows[0]["unit_name"].ToString();
                                         }
                                     }
-                                    temptext = temptext.Replace("$unit_name$", Unit).Replace("$tel_num$", tel);
+                                    temptext = temptext.Replace("$unit_name$", unit).Replace("$tel_num$", tel);
 
 
                                     if (picture_id.Substring(0, 4) == "ZA04")
@@ -307,7 +306,7 @@ namespace XF_Web_Concise
                     }
                     MemoryStream ms = new MemoryStream();
                     useBitmap.Save(ms, ImageFormat.Png);
-                    byte[] jpegdata = ms.ToArray();
+                    byte[] pngdata = ms.ToArray();
                     if (useBitmap != templateJPG) useBitmap.Dispose();
                     foreach (Font font in dicFonts.Values) font.Dispose();
                     brush.Dispose();
@@ -316,7 +315,7 @@ namespace XF_Web_Concise
                     templateG.Dispose();
                     templateJPG.Dispose();
                     Response.ContentType = "image/png";
-                    Response.OutputStream.Write(jpegdata, 0, jpegdata.Length);
+                    Response.OutputStream.Write(pngdata, 0, pngdata.Length);
                 }
                 else
                 {
@@ -326,7 +325,7 @@ namespace XF_Web_Concise
             finally
             {
                 if (dt != null) dt.Dispose();
-                if (dbUn != null) dbUn.Dispose();
+                if (xpdb != null) xpdb.Dispose();
                 if (db != null) db.Dispose();
             }
         }

@@ -15,10 +15,10 @@ namespace XF_Web_Concise
         {
             if (string.IsNullOrEmpty(Request.QueryString["pid"]) || string.IsNullOrEmpty(Request.QueryString["rtype"]))
                 return;
-            string sid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
+            string pid = PrivateFun.ReplaceSpecialChar(Request.QueryString["pid"]).ToUpper();
             string rtype = PrivateFun.ReplaceSpecialChar(Request.QueryString["rtype"]).ToUpper();
 
-            GetPhoto(sid, rtype);
+            GetPhoto(pid, rtype);
         }
 
         private void GetPhoto(string pid, string rtype)

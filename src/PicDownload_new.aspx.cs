@@ -55,14 +55,14 @@ namespace XF_Web_Concise
             int ih = 0;
             RotateFlipType rft = RotateFlipType.RotateNoneFlipNone;
             //连接数据库读取数据
-            string U_Tab_Name = "u_xp";
+            string tableName = "u_xp";
             string sql = "";
             OracleDB db = null;
             DataTable dt = new DataTable();
             try
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                sql = "select xp from " + U_Tab_Name + " where picture_id='" + pid.Replace("'", "''") + "'";
+                sql = "select xp from " + tableName + " where picture_id='" + pid.Replace("'", "''") + "'";
                 dt = db.RunSqlGetDataTable(sql);
                 if (dt.Rows.Count <= 0)
                 {
@@ -74,7 +74,7 @@ namespace XF_Web_Concise
                 {
                     db.Dispose();
                     db = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                    sql = "select xp from " + U_Tab_Name + "_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid.Replace("'", "''") + "'";
+                    sql = "select xp from " + tableName + "_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid.Replace("'", "''") + "'";
                     try
                     { dt = db.RunSqlGetDataTable(sql); }
                     catch { }
@@ -87,10 +87,10 @@ namespace XF_Web_Concise
                     pic.SetResolution(resolution, resolution);
 
                     System.Drawing.Image bgImg = System.Drawing.Image.FromFile(HttpContext.Current.Server.MapPath("~/App_Data/mb/" + bg_fn));
-                    Bitmap rst = new Bitmap(bgImg);
-                    rst.SetResolution(resolution, resolution);
+                    Bitmap sheetImg = new Bitmap(bgImg);
+                    sheetImg.SetResolution(resolution, resolution);
                     bgImg.Dispose();
-                    Graphics g = Graphics.FromImage(rst);
+                    Graphics g = Graphics.FromImage(sheetImg);
 
                     if (!empty)
                     {
@@ -117,33 +117,33 @@ namespace XF_Web_Concise
                                 rft = RotateFlipType.RotateNoneFlipNone;
                             }
                             //加载（及旋转）图片
-                            Bitmap rst_t = null;
+                            Bitmap placedPic = null;
                             if (iw == 0 && ih == 0 && rft == RotateFlipType.RotateNoneFlipNone)
                             {
-                                rst_t = pic;
+                                placedPic = pic;
                             }
                             else
                             {
                                 if (iw != 0)
-                                    rst_t = new Bitmap(pic, iw, ih);
+                                    placedPic = new Bitmap(pic, iw, ih);
                                 else
                                 {
-                                    rst_t = new Bitmap(pic);
+                                    placedPic = new Bitmap(pic);
                                 }
-                                rst_t.SetResolution(resolution, resolution);
-                                rst_t.RotateFlip(rft);
+                                placedPic.SetResolution(resolution, resolution);
+                                placedPic.RotateFlip(rft);
                             }
 
                             //叠加图片
-                            g.DrawImage(rst_t, new Point(pic_x, pic_y));
-                            if (rst_t != pic) rst_t.Dispose();
+                            g.DrawImage(placedPic, new Point(pic_x, pic_y));
+                            if (placedPic != pic) placedPic.Dispose();
                         }
                     }
-                    MemoryStream fs = new MemoryStream();
-                    rst.Save(fs, ImageFormat.Jpeg);
-                    ret = fs.ToArray();
+                    MemoryStream ms = new MemoryStream();
+                    sheetImg.Save(ms, ImageFormat.Jpeg);
+                    ret = ms.ToArray();
                     g.Dispose();
-                    rst.Dispose();
+                    sheetImg.Dispose();
                     pic.Dispose();
                     stream.Dispose();
                 }
@@ -209,14 +209,14 @@ namespace XF_Web_Concise
             int countX = Convert.ToInt32(xn.SelectSingleNode("countX").InnerText);
             RotateFlipType sltRFT = (RotateFlipType)Enum.Parse(typeof(RotateFlipType), xn.SelectSingleNode("sltRFT").InnerText, true);
             //连接数据库读取数据
-            string U_Tab_Name = "u_xp";
+            string tableName = "u_xp";
             string sql = "";
             OracleDB db = null;
             DataTable dt = new DataTable();
             try
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                sql = "select xp from " + U_Tab_Name + " where picture_id='" + pid.Replace("'", "''") + "'";
+                sql = "select xp from " + tableName + " where picture_id='" + pid.Replace("'", "''") + "'";
                 dt = db.RunSqlGetDataTable(sql);
                 if (dt.Rows.Count <= 0)
                 {
@@ -228,7 +228,7 @@ namespace XF_Web_Concise
                 {
                     db.Dispose();
                     db = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
-                    sql = "select xp from " + U_Tab_Name + "_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid.Replace("'", "''") + "'";
+                    sql = "select xp from " + tableName + "_" + PrivateFun.GetPictureMonth(pid) + " where picture_id='" + pid.Replace("'", "''") + "'";
                     try
                     { dt = db.RunSqlGetDataTable(sql); }
                     catch { }
