@@ -65,11 +65,11 @@ namespace XF_Web_Concise
 
         private void LoadOrderInfo()
         {
-            TORLATECPrice hzPrice = new TORLATECPrice(uid);
-            handlingFee = hzPrice.handlingFee;
-            printFee = hzPrice.printFee;
-            addFee = hzPrice.addFee;
-            printFreeCount = hzPrice.printFreeCount;
+            TORLATECPrice price = new TORLATECPrice(uid);
+            handlingFee = price.handlingFee;
+            printFee = price.printFee;
+            addFee = price.addFee;
+            printFreeCount = price.printFreeCount;
             interFaceWebPath = System.Configuration.ConfigurationManager.AppSettings["InterFaceWebPath"];
 
 
@@ -88,8 +88,8 @@ namespace XF_Web_Concise
             String picInfoStr = "in ('" + String.Join("','", picInfoArr.Select(k => SqlEsc(k))) + "')";
             System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
             xmldoc.Load(interFaceWebPath + "resources/configfiles/expfee.xml");
-            System.Xml.XmlNode eft = xmldoc.SelectSingleNode("//expressfee");
-            EXPFEE = int.Parse(eft.ChildNodes[0].Attributes["value"].Value);
+            System.Xml.XmlNode expressFeeNode = xmldoc.SelectSingleNode("//expressfee");
+            EXPFEE = int.Parse(expressFeeNode.ChildNodes[0].Attributes["value"].Value);
             OracleDB odb_XFDB = null, odb_XFBUDB = null;
             DataTable dt = null;
             string sqlStr = "";
@@ -133,8 +133,8 @@ namespace XF_Web_Concise
                     }
                 }
                 string uemail = Request.Params["upload_email"] != null ? Request.Params["upload_email"] : "";
-                String str = "^[0-9\\-._a-zA-Z]{1,}@[0-9\\-._a-zA-Z]{1,}\\.[0-9\\-._a-zA-Z]{1,}$";
-                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(str);
+                String pattern = "^[0-9\\-._a-zA-Z]{1,}@[0-9\\-._a-zA-Z]{1,}\\.[0-9\\-._a-zA-Z]{1,}$";
+                System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(pattern);
                 if (uemail != "" && reg.IsMatch(uemail)) defemail = uemail;
                 //获取详细信息
                 sqlStr = "select u.picture_id as 相片信息,c.mc as \"技术服务费(张)\",'' as \"冲印服务费(版)\",'' as 冲印数量,'' as 小计 from u_upload_auto u,u_cert_type c where u.zjlx=c.dm  and u.picture_id " + picInfoStr + " order by upload_time asc";
@@ -143,19 +143,19 @@ namespace XF_Web_Concise
                 {
                     odb_XFBUDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     DataTable tmpdt = null;
-                    bool hasc = false;
+                    bool found = false;
                     foreach (string p in picInfoArr)
                     {
-                        hasc = false;
+                        found = false;
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
                             if (dt.Rows[i]["相片信息"].ToString() == p)
                             {
-                                hasc = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!hasc)
+                        if (!found)
                         {
                             sqlStr = "select u.picture_id as 相片信息,c.mc as \"技术服务费(张)\",'' as \"冲印服务费(版)\",'' as 冲印数量,'' as 小计 from u_check_info u,u_cert_type c where u.zjlx=c.dm and u.picture_id ='" + SqlEsc(p) + "' order by upload_time asc";
                             tmpdt = odb_XFDB.RunSqlGetDataTable(sqlStr);

@@ -97,8 +97,8 @@ namespace XF_Web_Concise
                             idnum = Convert.ToString(dt.Rows[0]["身份证号"]);
                             if (idnum.Length > 0)
                             {
-                                string tpstr = idnum.Substring(0, 1).ToUpper();
-                                if (tpstr == "C" || tpstr == "D" || tpstr == "E" || tpstr == "F" || tpstr == "G")
+                                string firstLetter = idnum.Substring(0, 1).ToUpper();
+                                if (firstLetter == "C" || firstLetter == "D" || firstLetter == "E" || firstLetter == "F" || firstLetter == "G")
                                     idnum = idnum.Substring(1);
                             }
                         }
@@ -124,11 +124,11 @@ namespace XF_Web_Concise
 
         private void LoadOrderInfo(Dictionary<string, string> picInfoDic)
         {
-            TORLATECPrice hzPrice = new TORLATECPrice(uid);
-            handlingFee = hzPrice.handlingFee;
-            printFee = hzPrice.printFee;
-            addFee = hzPrice.addFee;
-            printFreeCount = hzPrice.printFreeCount;
+            TORLATECPrice price = new TORLATECPrice(uid);
+            handlingFee = price.handlingFee;
+            printFee = price.printFee;
+            addFee = price.addFee;
+            printFreeCount = price.printFreeCount;
             if (picInfoDic.Count <= 0)
             {
                 tableHtml = "<div id='dyTableBox'><div id='tableInnerBox'><table style='display:block' class='dyTableClass' id='dyTable1'>" +
@@ -155,19 +155,19 @@ namespace XF_Web_Concise
                 {
                     odb_XFBUDB = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     DataTable tmpdt = null;
-                    bool hasc = false;
+                    bool found = false;
                     foreach (string p in picInfoArr)
                     {
-                        hasc = false;
+                        found = false;
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
                             if (dt.Rows[i]["相片信息"].ToString() == p)
                             {
-                                hasc = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!hasc)
+                        if (!found)
                         {
                             sqlStr = "select '' as 全选,u.picture_id as 相片信息,'' as \"技术服务费(张)\",'' as 冲印服务,'' as \"冲印服务费(版)\",'' as 小计,c.mc as 操作 from u_check_info u,u_cert_type c where u.zjlx=c.dm and u.picture_id ='" + SqlEsc(p) + "' order by upload_time asc";
                             tmpdt = odb_XFDB.RunSqlGetDataTable(sqlStr);

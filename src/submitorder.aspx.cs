@@ -76,10 +76,10 @@ namespace XF_Web_Concise
 
         private void LoadOrderInfo()
         {
-            TORLATECPrice p = new TORLATECPrice(uid);
-            handlingFee = p.handlingFee;
-            printFee = p.printFee;
-            addFee = p.addFee;
+            TORLATECPrice price = new TORLATECPrice(uid);
+            handlingFee = price.handlingFee;
+            printFee = price.printFee;
+            addFee = price.addFee;
             interfacePath = ConfigurationManager.AppSettings["InterFaceWebPath"];
             //判断pidCookie是否存在
             Dictionary<string, string> infoList = PrivateFun.LoadPicCookies(this, paysign, "");
@@ -120,7 +120,7 @@ namespace XF_Web_Concise
             EXPFEE = int.Parse(root.ChildNodes[0].Attributes["value"].Value);
 
             OracleDB db = null;
-            OracleDB db2 = null;
+            OracleDB xpdb = null;
             DataTable dt = null;
             string strSQL = "";
 
@@ -171,7 +171,7 @@ namespace XF_Web_Concise
 
                 if (dt.Rows.Count < keys.Length)
                 {
-                    db2 = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
+                    xpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
 
                     DataTable dt2 = null;
                     bool hasPhoto = false;
@@ -198,7 +198,7 @@ namespace XF_Web_Concise
                                 strSQL = "select '' as 相片信息,c.mc as 证件类型,'' as 采集服务费,'' as 冲印服务费,'' as 冲印数量,'' as 操作,'' as 小计,u.picture_id as 图像号 from u_check_info_" + PrivateFun.GetPictureMonth(keys[i]) + " u,u_cert_type c where u.zjlx=c.dm and u.picture_id ='" + sqlKeys[i] + "' order by upload_time asc";
                                 try
                                 {
-                                    dt2 = db2.RunSqlGetDataTable(strSQL);
+                                    dt2 = xpdb.RunSqlGetDataTable(strSQL);
                                 }
                                 catch
                                 {
@@ -223,19 +223,19 @@ namespace XF_Web_Concise
                     dt.Dispose();
                 if (db != null)
                     db.Dispose();
-                if (db2 != null)
-                    db2.Dispose();
+                if (xpdb != null)
+                    xpdb.Dispose();
             }
         }
 
         private string GetRowData(DataRow dr)
         {
             string returnHTML = "";
-            string path = "";
+            string cellHTML = "";
             double pnum = 0;
             double subFee = 0;
             string photo_id = dr["图像号"].ToString();
-            string md5 = StringUtils.MD5Encode(photo_id + "PHOTO_RECEIPT_KEY_PLACEHOLDER");
+            string vcode = StringUtils.MD5Encode(photo_id + "PHOTO_RECEIPT_KEY_PLACEHOLDER");
             //从cookie中读取刚上传的用户照片冲印信息
             if (paysign == "collection" || paysign == "s_print_deal")
             {
@@ -260,50 +260,50 @@ namespace XF_Web_Concise
             {
                 if (i == 0) //图片样图 + 大图放大
                 {
-                    path = "<img url='" + interfacePath + "showtemplate.aspx?pid=" + photo_id + "&vcode=" + md5 + "&width=55&height=40' src='' />";
-                    if (Convert.ToString(photo_id).Substring(0, 2) != "ZH")
+                    cellHTML = "<img url='" + interfacePath + "showtemplate.aspx?pid=" + photo_id + "&vcode=" + vcode + "&width=55&height=40' src='' />";
+                    if (photo_id.Substring(0, 2) != "ZH")
                     {
                         //销毁预览图时，改为获取灰指
-                        path = "<img url='" + interfacePath + "huizhithumbnail.aspx?pid=" + photo_id + "&vcode=" + md5 + "&width=55&height=35&nopid=yes' src='' />" + path;
+                        cellHTML = "<img url='" + interfacePath + "huizhithumbnail.aspx?pid=" + photo_id + "&vcode=" + vcode + "&width=55&height=35&nopid=yes' src='' />" + cellHTML;
                     }
 
-                    returnHTML += "<td onmouseover='javascript:showPicTip(\"" + photo_id + "\",this);' onmouseout='javascript:hidePicTip();' url='" + interfacePath + "showphoto.aspx?pid=" + photo_id + "&vcode=" + md5 + "&ptype=getphoto' style='padding-left:10px;'>" + path + "</td>";
+                    returnHTML += "<td onmouseover='javascript:showPicTip(\"" + photo_id + "\",this);' onmouseout='javascript:hidePicTip();' url='" + interfacePath + "showphoto.aspx?pid=" + photo_id + "&vcode=" + vcode + "&ptype=getphoto' style='padding-left:10px;'>" + cellHTML + "</td>";
                 }
                 else if (i == 2)//服务费
                 {
-                    path = "-";
+                    cellHTML = "-";
                     if (paysign == "collection")
                     {
                         if (handlingFee == 8)
-                            path = "&yen;" + handlingFee.ToString() + "<p style='font-size:12px;'>（老用户优惠价）</p>";
+                            cellHTML = "&yen;" + handlingFee.ToString() + "<p style='font-size:12px;'>（老用户优惠价）</p>";
                         else
-                            path = "&yen;" + handlingFee.ToString();
+                            cellHTML = "&yen;" + handlingFee.ToString();
                     }
 
                     if (Request.Params["dealtype"] == "1")
                     {
-                        path = "&yen;" + addFee.ToString();
+                        cellHTML = "&yen;" + addFee.ToString();
                     }
 
-                    returnHTML += "<td>" + path + "</td>";
+                    returnHTML += "<td>" + cellHTML + "</td>";
                 }
                 else if (i == 3)//回递
                 {
-                    path = "";
+                    cellHTML = "";
                     if (pnum != 0)
                     {
-                        path = " checked='checked'";
+                        cellHTML = " checked='checked'";
                     }
-                    returnHTML += "<td><input autocomplete='off' type='checkbox'" + path + " onclick='javascript:PrintChecked(this,\"" + photo_id + "\");' />&yen;" + printFee + "</td>";
+                    returnHTML += "<td><input autocomplete='off' type='checkbox'" + cellHTML + " onclick='javascript:PrintChecked(this,\"" + photo_id + "\");' />&yen;" + printFee + "</td>";
                 }
                 else if (i == 4)//件数
                 {
-                    path = "-";
+                    cellHTML = "-";
                     if (pnum != 0)
                     {
-                        path = "<a class='reducebtn' href='javascript:ReduceNum(\"" + photo_id + "\");'></a><input autocomplete='off' type='text' class='txtform printtxt' id='" + photo_id + "Txt' disabled='disabled' value='" + pnum + "'/><a class='addbtn' href='javascript:AddNum(\"" + photo_id + "\");'></a>";
+                        cellHTML = "<a class='reducebtn' href='javascript:ReduceNum(\"" + photo_id + "\");'></a><input autocomplete='off' type='text' class='txtform printtxt' id='" + photo_id + "Txt' disabled='disabled' value='" + pnum + "'/><a class='addbtn' href='javascript:AddNum(\"" + photo_id + "\");'></a>";
                     }
-                    returnHTML += "<td id='cytd" + photo_id + "'>" + path + "<span class='hidespan' id='on" + photo_id + "'>" + pnum + "</span></td>";
+                    returnHTML += "<td id='cytd" + photo_id + "'>" + cellHTML + "<span class='hidespan' id='on" + photo_id + "'>" + pnum + "</span></td>";
                 }
                 else if (i == 5)//删除
                 {
