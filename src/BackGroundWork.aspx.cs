@@ -290,13 +290,11 @@ namespace XF_Web_Concise
                 else
                 {
                     string payNoStr = "";
-                    string time = "";
                     sql = @"Select '" + preOrderID + "'||to_char(sysdate,'yymmdd')||substr((EDZ_ORDER_ID.Nextval+100000000),2,8) As Id,to_char(sysdate,'yyyymmdd')||to_char(sysdate,'hh24miss') As dat From dual";
                     payNoDt = db.RunSqlGetDataTable(sql);
                     if (payNoDt.Rows.Count > 0)
                     {
                         payNoStr = payNoDt.Rows[0]["id"].ToString();//支付单号
-                        time = payNoDt.Rows[0]["dat"].ToString();
                     }
                     else
                     {

@@ -31,9 +31,9 @@ namespace XF_Web_Concise
             DataTable dt = null;
             try
             {
-                sql = "select a.create_time ,a.picture_id,c.mc from TORLATEC_CERTIFICATE_PHOTO_GALLERY a,u_cert_type c  where a.CERTIFICATE_CODE=c.dm and user_id='" + Convert.ToString(uid).Replace("'", "''") + "' order by create_time desc";    
-                oracledb = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                dt = oracledb.RunSqlGetDataTable(sql);
+                sql = "select a.create_time ,a.picture_id,c.mc from TORLATEC_CERTIFICATE_PHOTO_GALLERY a,u_cert_type c  where a.CERTIFICATE_CODE=c.dm and user_id='" + uid.Replace("'", "''") + "' order by create_time desc";    
+                db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
+                dt = db.RunSqlGetDataTable(sql);
                 String time = "";
                 String pid = "";
                 String zjlx = "";
@@ -49,7 +49,7 @@ namespace XF_Web_Concise
                         pid = dt.Rows[i]["picture_id"].ToString();
                         //证件类型
                         zjlx = dt.Rows[i]["mc"].ToString();
-                        pcode = StringUtils.MD5Encode((pid+ "PHOTO_RECEIPT_SALT_PLACEHOLDER"));
+                        pcode = StringUtils.MD5Encode(pid + "PHOTO_RECEIPT_SALT_PLACEHOLDER");
                         pic_list += "<div pid='" + pid + "' time='" + time + "' zjlx='" + zjlx + "' code='" + pcode + "'></div>";
                     }
                     #endregion

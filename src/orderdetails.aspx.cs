@@ -46,8 +46,8 @@ namespace XF_Web_Concise
             string sql = "";
             try
             {
-                ora_db = new SolaUtils.OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                order_no = Request["orderno"].ToString();
+                db = new SolaUtils.OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
+                order_no = Request["orderno"];
                 string safeOrderNo = order_no.Replace("'", "''");
 
                 // 获取该订单信息

@@ -57,7 +57,6 @@ namespace XF_Web_Concise
                     sql = "select amount,user_id from e_pay_order where orderno='" + payno.Replace("'", "''") + "'";
                     dt = db.RunSqlGetDataTable(sql);
                     fee = dt.Rows[0][0].ToString();
-                    double fee_n = Convert.ToDouble(fee);
                     string user_id = dt.Rows[0][1].ToString();
                     string session_uid = Session["uid"] != null ? Session["uid"].ToString() : "";
                     if (user_id == "") //优惠卷订单不记录用户，现在改为记录

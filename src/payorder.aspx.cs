@@ -58,7 +58,7 @@ namespace XF_Web_Concise
                     }
                     else
                     {
-                        paramsArray = (Session["paramsStr"].ToString()).Split('#');
+                        paramsArray = Session["paramsStr"].ToString().Split('#');
                     }
                     if (uid != "" && uid != null)
                     {
@@ -203,8 +203,7 @@ namespace XF_Web_Concise
         /// <param name="pid"></param>
         private void GenerateTwoFeeOrder(string ddh, string pid)
         {
-            string date = "";
-            string orderseq = "select '14'||to_char(sysdate,'yymmdd')||substr((edz_order_id.nextval+100000000),2,8) as id,to_char(sysdate,'yyyymmdd')||to_char(sysdate,'hh24miss') as dat from dual";
+            string sql = "select '14'||to_char(sysdate,'yymmdd')||substr((edz_order_id.nextval+100000000),2,8) as id,to_char(sysdate,'yyyymmdd')||to_char(sysdate,'hh24miss') as dat from dual";
             string uid = Session["uid"] != null ? Session["uid"].ToString() : "";
             OracleDB db = null;
             DataTable dt = null;
@@ -215,7 +214,6 @@ namespace XF_Web_Concise
                 if (dt.Rows.Count > 0)
                 {
                     pay_no = dt.Rows[0]["id"].ToString();
-                    date = dt.Rows[0]["dat"].ToString();
                 }
                 else
                 {

@@ -62,7 +62,7 @@ namespace XF_Web_Concise
                 }
                 string url;
                 url = "http://" + Request.Headers["Host"]
-                    + ((Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1)))
+                    + Request.Path.Substring(0, Request.Path.LastIndexOf("/") + 1)
                     + "registerActivity.aspx?"
                     + "uid=" + uid
                     + "&token=" + HttpUtility.UrlEncode(token)
