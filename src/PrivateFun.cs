@@ -475,28 +475,28 @@ namespace XF_Web_Concise
         {
             if (string.IsNullOrEmpty(cookiesName))
                 cookiesName = "pidlist";
-            string[] pid2 = null;
+            string[] pids = null;
 
             if (paysign == "collection" || paysign == "only_print" || paysign == "s_only_prnit" || paysign == "s_print_deal")
             {
-                pid2 = page.Request.Cookies[cookiesName] == null ? null : page.Server.UrlDecode(page.Request.Cookies[cookiesName].Value).Split(',');
+                pids = page.Request.Cookies[cookiesName] == null ? null : page.Server.UrlDecode(page.Request.Cookies[cookiesName].Value).Split(',');
             }
 
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            if (pid2 != null)
+            if (pids != null)
             {
-                for (int i = 0; i < pid2.Length; i++)
+                for (int i = 0; i < pids.Length; i++)
                 {
                     try
                     {
-                        if (pid2[i] == "" || pid2[i] == null)
+                        if (pids[i] == "" || pids[i] == null)
                             continue;
 
                         string num = "";
 
                         if (paysign == "only_print")
                         {
-                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value) : "";
+                            num = page.Request.Cookies["numlist" + pids[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pids[i]].Value) : "";
                             if (num == "")
                             {
                                 num = "1";
@@ -505,15 +505,15 @@ namespace XF_Web_Concise
                         }
                         else
                         {
-                            num = page.Request.Cookies["numlist" + pid2[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pid2[i]].Value) : "";
+                            num = page.Request.Cookies["numlist" + pids[i]] != null ? page.Server.UrlDecode(page.Request.Cookies["numlist" + pids[i]].Value) : "";
                         }
                         if (num != "")
                         {
-                            dic.Add(pid2[i], num);
+                            dic.Add(pids[i], num);
                         }
                         else
                         {
-                            dic.Add(pid2[i], "0");
+                            dic.Add(pids[i], "0");
                         }
                     }
                     catch { }

@@ -986,19 +986,19 @@ namespace XF_Web_Concise
                 wsObj = new SendMessage.WSIF();
                 wsObj.Url = System.Configuration.ConfigurationManager.AppSettings["smsUrl"].ToString();
                 db = new OracleDB(System.Configuration.ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);
-                string context = "";
-                string n = StringUtils.GetRandomNumberString(4);
+                string content = "";
+                string code = StringUtils.GetRandomNumberString(4);
                 if (requestType == "1")
                 {
-                    context = "“我的幸福相馆”提醒您：您的手机注册验证码为：" + n + "，请在注册页面填写短信验证码完成注册。";
+                    content = "“我的幸福相馆”提醒您：您的手机注册验证码为：" + code + "，请在注册页面填写短信验证码完成注册。";
                 }
                 else if (requestType == "2")
                 {
-                    context = "“我的幸福相馆”提醒您：您的手机找回密码验证码为：" + n + "，请填写短信验证码完成密码找回。";
+                    content = "“我的幸福相馆”提醒您：您的手机找回密码验证码为：" + code + "，请填写短信验证码完成密码找回。";
                 }
                 else if (requestType == "3")
                 {
-                    context = "“我的幸福相馆”提醒您：您正在修改手机号码，短信验证码为：" + n + "，请填写短信验证码完成修改。";
+                    content = "“我的幸福相馆”提醒您：您正在修改手机号码，短信验证码为：" + code + "，请填写短信验证码完成修改。";
                 }
                 else
                 {
@@ -1006,7 +1006,7 @@ namespace XF_Web_Concise
                     return;
                 }
                 //正式的短信接口
-                string message = "<?xml version='1.0' encoding='utf-8' ?><request><head><type>send_sms</type></head><body><phone_num>" + phone + "</phone_num><msg>" + context + "</msg><sms_type>YPCZ</sms_type></body></request>";
+                string message = "<?xml version='1.0' encoding='utf-8' ?><request><head><type>send_sms</type></head><body><phone_num>" + phone + "</phone_num><msg>" + content + "</msg><sms_type>YPCZ</sms_type></body></request>";
 
                 if (requestType == "1")
                 {
@@ -1060,30 +1060,30 @@ namespace XF_Web_Concise
                 {
                     if (requestType == "1")
                     {
-                        sql2 = "update ph_vercode set reg_code='" + escapeSql(n) + "',reg_time=sysdate where phone='" + escapeSql(phone) + "'";
+                        sql2 = "update ph_vercode set reg_code='" + escapeSql(code) + "',reg_time=sysdate where phone='" + escapeSql(phone) + "'";
                     }
                     else if (requestType == "2")
                     {
-                        sql2 = "update ph_vercode set forget_code='" + escapeSql(n) + "',forget_time=sysdate where phone='" + escapeSql(phone) + "'";
+                        sql2 = "update ph_vercode set forget_code='" + escapeSql(code) + "',forget_time=sysdate where phone='" + escapeSql(phone) + "'";
                     }
                     else if (requestType == "3")
                     {
-                        sql2 = "update ph_vercode set mod_code='" + escapeSql(n) + "',mod_time=sysdate where phone='" + escapeSql(phone) + "'";
+                        sql2 = "update ph_vercode set mod_code='" + escapeSql(code) + "',mod_time=sysdate where phone='" + escapeSql(phone) + "'";
                     }
                 }
                 else
                 {
                     if (requestType == "1")
                     {
-                        sql2 = "insert into ph_vercode(phone,reg_code,reg_time) values('" + escapeSql(phone) + "','" + escapeSql(n) + "',sysdate)";
+                        sql2 = "insert into ph_vercode(phone,reg_code,reg_time) values('" + escapeSql(phone) + "','" + escapeSql(code) + "',sysdate)";
                     }
                     else if (requestType == "2")
                     {
-                        sql2 = "insert into ph_vercode(phone,forget_code,forget_time) values('" + escapeSql(phone) + "','" + escapeSql(n) + "',sysdate)";
+                        sql2 = "insert into ph_vercode(phone,forget_code,forget_time) values('" + escapeSql(phone) + "','" + escapeSql(code) + "',sysdate)";
                     }
                     else if (requestType == "3")
                     {
-                        sql2 = "insert into ph_vercode(phone,mod_code,mod_time) values('" + escapeSql(phone) + "','" + escapeSql(n) + "',sysdate)";
+                        sql2 = "insert into ph_vercode(phone,mod_code,mod_time) values('" + escapeSql(phone) + "','" + escapeSql(code) + "',sysdate)";
                     }
                 }
                 db.BeginTransaction();

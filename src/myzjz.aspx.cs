@@ -27,7 +27,7 @@ namespace XF_Web_Concise
         private void loadInfo()
         {
             string sql = "";
-            OracleDB oracledb = null;
+            OracleDB db = null;
             DataTable dt = null;
             try
             {
@@ -61,8 +61,8 @@ namespace XF_Web_Concise
             }
             finally
             {
-                if (oracledb != null)
-                    oracledb.Dispose();
+                if (db != null)
+                    db.Dispose();
             }
         }         
     }

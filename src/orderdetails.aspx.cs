@@ -41,7 +41,7 @@ namespace XF_Web_Concise
 
         private void LoadData()
         {
-            SolaUtils.OracleDB ora_db = null;
+            SolaUtils.OracleDB db = null;
             DataTable data_tbl = null;
             string sql = "";
             try
@@ -63,7 +63,7 @@ namespace XF_Web_Concise
                         "where user_id="+Session["uid"].ToString()+" and order_number='" + safeOrderNo + "'";
                 }
 
-                data_tbl = ora_db.RunSqlGetDataTable(sql);
+                data_tbl = db.RunSqlGetDataTable(sql);
                 if (data_tbl.Rows.Count <= 0 || Session["uid"] == null && data_tbl.Rows[0]["user_id"].ToString() != "")//未登录只能查看未登录时下的订单
                 {
                     Response.Write("<script type='text/javascript'>alert('没有该订单信息');window.location='myorder.aspx';</script>");
@@ -97,7 +97,7 @@ namespace XF_Web_Concise
                 {
                     // 查看支付单号对应的支付状态和支付时间
                     sql = "select to_char(ordertimeaccept,'yyyy-mm-dd hh24:mi:ss') as 支付时间 from e_pay_order where orderno='" + data_tbl.Rows[0]["支付单号"].ToString() + "'";
-                    DataTable paytime_tbl = ora_db.RunSqlGetDataTable(sql);
+                    DataTable paytime_tbl = db.RunSqlGetDataTable(sql);
 
                     // 设置时间显示
                     string submittime = data_tbl.Rows[0]["下单时间"].ToString().Substring(0, 10);
@@ -158,9 +158,9 @@ namespace XF_Web_Concise
                     data_tbl.Dispose();
                 }
 
-                if (ora_db != null)
+                if (db != null)
                 {
-                    ora_db.Dispose();
+                    db.Dispose();
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace XF_Web_Concise
                     partner, key, input_charset, sign_type, transport);
 
                 //获取验证消息的返回结果
-                string AliRes = aliNotify.ResponseTxt;
+                string responseTxt = aliNotify.ResponseTxt;
 
                 //获取签名字符串
                 string sign = Request.QueryString["sign"];
@@ -43,7 +43,7 @@ namespace XF_Web_Concise
                 string mysign = aliNotify.Mysign;
 
                 //验证签名结果(通过url验证)与验证消息的返回结果(通过POST过来数据在服务器中验证)
-                if (AliRes == "true" && sign == mysign)
+                if (responseTxt == "true" && sign == mysign)
                 {
                     string pay_id = Request.QueryString["trade_no"];
                     //商户订单号

@@ -66,13 +66,13 @@ namespace XF_Web_Concise
                     }
                     if (paramsArray.Length == 1) //二印费
                     { 
-                        string[] ideo = paramsArray[0].Split('@');
+                        string[] parts = paramsArray[0].Split('@');
                         progressID.Visible = false;
                         pay_c_info.Visible = false;
                         Session["twoFee"] = "yes";
                         pay_type = "4";
-                        order_no = ideo[0];
-                        string pid = ideo[1];
+                        order_no = parts[0];
+                        string pid = parts[1];
                         GenerateTwoFeeOrder(order_no, pid);
                         LoadEwalletInfo();
                     }
@@ -210,7 +210,7 @@ namespace XF_Web_Concise
             try
             {
                 db = new OracleDB(ConfigurationManager.ConnectionStrings["XFDB"].ConnectionString);    
-                dt = db.RunSqlGetDataTable(orderseq);
+                dt = db.RunSqlGetDataTable(sql);
                 if (dt.Rows.Count > 0)
                 {
                     pay_no = dt.Rows[0]["id"].ToString();
@@ -219,10 +219,10 @@ namespace XF_Web_Concise
                 {
                     throw new Exception();
                 }
-                orderseq = "delete from e_pay_order where orderno='" + pay_no + "'";
-                db.RunSql(orderseq);
-                orderseq = ("insert into e_pay_order (amount,orderno,ordertime,yyid,user_id,order_type,pid) values(2,'" + pay_no + "',sysdate,'" + ddh.Replace("'", "''") + "','" + uid + "','t','" + pid.Replace("'", "''") + "')");
-                db.RunSql(orderseq);
+                sql = "delete from e_pay_order where orderno='" + pay_no + "'";
+                db.RunSql(sql);
+                sql = "insert into e_pay_order (amount,orderno,ordertime,yyid,user_id,order_type,pid) values(2,'" + pay_no + "',sysdate,'" + ddh.Replace("'", "''") + "','" + uid + "','t','" + pid.Replace("'", "''") + "')";
+                db.RunSql(sql);
             }
             catch
             {
