@@ -1876,8 +1876,6 @@ namespace XF_Web_Concise
                 dt = db.RunSqlGetDataTable(sql);
                 if (!(dt.Rows.Count > 0))//如果没有新的 则检索旧的
                 {
-                    tmpdb.Dispose();
-                    tmpdb = new OracleDB(ConfigurationManager.ConnectionStrings["XFBUDB"].ConnectionString);
                     sql = "select picture_id as 图像号,c.zjlx as 证件代码,t.mc as 证件名称,to_char(check_time,'yyyy-mm-dd hh24:mi:ss') as 采集时间,to_char(check_time+" + validDays.ToString() + ",'yyyy-mm-dd') as 有效期,c.xpbz as 相片标志,c.zjlx as 证件代码 from  u_check_info_" + PrivateFun.GetPictureMonth(Pid) + " c, u_cert_type t where c.zjlx=t.dm and picture_id ='" + SqlEscape(Pid) + "' and c.checked='1' and c.check_mode='0'";
                     try
                     {
