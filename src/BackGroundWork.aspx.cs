@@ -482,7 +482,7 @@ namespace XF_Web_Concise
                         result = "0:该相片已过期";
                         return;
                     }
-                    if (sArray[0] == "local" && dt.Rows[0]["bzw"].ToString() != "3" && dt.Rows[0]["bzw"].ToString() != "4" && dt.Rows[0]["bzw"].ToString() != "5" && dt.Rows[0]["bzw"].ToString() != "7" && dt.Rows[0]["bzw"].ToString() != "9" && dt.Rows[0]["bzw"].ToString() != "d")
+                    if (sArray[0] == "local" && !PrivateFun.IsOldVersionPhoto(dt.Rows[0]["bzw"].ToString()))
                     {
                         if (string.IsNullOrEmpty(userID))
                         {
@@ -494,7 +494,7 @@ namespace XF_Web_Concise
                         }
                         return;
                     }
-                    if (sArray[0] == "other" && (dt.Rows[0]["bzw"].ToString() == "3" || dt.Rows[0]["bzw"].ToString() == "4" || dt.Rows[0]["bzw"].ToString() == "5" || dt.Rows[0]["bzw"].ToString() == "7" || dt.Rows[0]["bzw"].ToString() == "9" || dt.Rows[0]["bzw"].ToString() == "d"))
+                    if (sArray[0] == "other" && PrivateFun.IsOldVersionPhoto(dt.Rows[0]["bzw"].ToString()))
                     {
                         if (string.IsNullOrEmpty(userID))
                         {

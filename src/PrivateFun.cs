@@ -105,6 +105,15 @@ namespace XF_Web_Concise
         }
 
         /// <summary>
+        /// 是否旧版证照（相片标志3、4、5、7、9、d）
+        /// </summary>
+        /// <param name="xpbz">相片标志</param>
+        public static bool IsOldVersionPhoto(string xpbz)
+        {
+            return xpbz == "3" || xpbz == "4" || xpbz == "5" || xpbz == "7" || xpbz == "9" || xpbz == "d";
+        }
+
+        /// <summary>
         /// 根据图像号和拍照时间获取失效时间
         /// </summary>
         /// <param name="pid">图像号</param>

@@ -43,7 +43,7 @@ namespace XF_Web_Concise
                     }
                     //旧版证照（相片标志3、4、5、7、9、d）用本站按证件类型的回执，其余跳转到回执站点
                     string xpbz = dt.Rows.Count > 0 ? dt.Rows[0]["相片标志"].ToString() : "";
-                    if (xpbz != "3" && xpbz != "4" && xpbz != "5" && xpbz != "7" && xpbz != "9" && xpbz != "d")
+                    if (!PrivateFun.IsOldVersionPhoto(xpbz))
                     {
                         string user_id = "0";
                         string parameter = pid + user_id + KEY + DateTime.Now.ToString("yyMMdd");
