@@ -240,10 +240,10 @@ namespace XF_Web_Concise
                     Bitmap pic = (Bitmap)System.Drawing.Image.FromStream(stream);
                     pic.SetResolution(resolution, resolution);
                     System.Drawing.Image mb = System.Drawing.Image.FromFile(HttpContext.Current.Server.MapPath("~/App_Data/" + bg_fn));
-                    Bitmap rst = new Bitmap(mb);
-                    rst.SetResolution(resolution, resolution);
+                    Bitmap sheetImg = new Bitmap(mb);
+                    sheetImg.SetResolution(resolution, resolution);
                     mb.Dispose();
-                    Graphics g = Graphics.FromImage(rst);
+                    Graphics g = Graphics.FromImage(sheetImg);
                     for (int i = 0; i < countX; i++)
                     {
                         for (int j = 0; j < countY; j++)
@@ -255,12 +255,12 @@ namespace XF_Web_Concise
                     subPic.SetResolution(resolution, resolution);
                     subPic.RotateFlip(sltRFT);
                     g.DrawImage(subPic, new Point(sltX, sltY));
-                    MemoryStream fs = new MemoryStream();
-                    rst.Save(fs, ImageFormat.Jpeg);
-                    ret = fs.ToArray();
+                    MemoryStream ms = new MemoryStream();
+                    sheetImg.Save(ms, ImageFormat.Jpeg);
+                    ret = ms.ToArray();
                     subPic.Dispose();
                     g.Dispose();
-                    rst.Dispose();
+                    sheetImg.Dispose();
                     pic.Dispose();
                     stream.Dispose();
                     if (iw != 0 && ih != 0)
