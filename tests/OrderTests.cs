@@ -87,6 +87,8 @@ public class OrderTests
         Assert.Equal("1:18", detail[0]);
         Assert.Contains("<p>证件类型：居民身份证</p>", detail[2]);
         Assert.Contains("<td>8</td><td>15</td><td>3</td><td>23</td>", detail[2]);   // 8 + 3 prints * 5, no free print in this order
+        string picture = System.Text.RegularExpressions.Regex.Match(detail[2], "url='(" + Site.Stubs + "showtemplate.aspx[^']*)'").Groups[1].Value;
+        Assert.Equal(System.Net.HttpStatusCode.OK, (await site.Http.GetAsync(picture)).StatusCode);   // the interface site's picture, in the same cookie store
         Assert.Contains("<span id=\"email\">" + site.Email + "</span>", await site.Get("orderdetails.aspx", "orderno", o[0]));
         Assert.Contains("没有该订单信息", await site.Get("orderdetails.aspx", "orderno", "DG0"));
         Assert.Equal("0:没有订单信息", await (await Site.LoggedIn()).Get(BGW, "type", "LOADORDERDETAIL", "orderno", o[0]));   // another user's order
