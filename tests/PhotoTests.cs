@@ -153,7 +153,7 @@ public class PhotoTests
         Assert.Contains("没有图像号或图像号格式不正确", await site.Get("huizhi.aspx", "pid", pid, "pcode", "X"));
         Assert.Contains("iframe id=\"receipt\" src=\"huizhi.aspx?pid=" + pid + "&amp;pcode=" + pcode, await site.Get("printhuizhi.aspx", "pid", pid, "pcode", pcode));
 
-        foreach (string kind in new[] { "bay", "crjamhxz", "crjcq", "crjgz", "crjyn", "edzgd", "edzgdzh", "edzgx", "edzhn", "edzjj", "shbzk", "shbzkst" })
+        foreach (string kind in new[] { "bay", "crjamhxz", "crjcq", "crjgd", "crjgx", "crjgz", "crjsc", "crjyn", "edzgd", "edzgdst", "edzgdzh", "edzgx", "edzhb", "edzhn", "edzjj", "jsz", "jzz", "shbzk", "shbzkst" })
             Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get("HZ/huizhi_" + kind + ".aspx", "pid", pid, "pcode", pcode));
         Assert.Equal("", await site.Get("HZ/huizhi_edzgd.aspx", "pid", pid, "pcode", "X"));
         string old = Site.Pid(400);
@@ -164,6 +164,11 @@ public class PhotoTests
         string local = (await site.Response("huizhi.aspx", "pid", legacy, "pcode", Site.Md5(legacy + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
         Assert.StartsWith("/HZ/huizhi_shbzk.aspx?pid=" + legacy, local);
         Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get(local.Substring(1)));
+        string gd = Site.Pid();   // an old-version photo whose id matches no other type gets the crjgd receipt
+        Site.AddPhoto(gd, xpbz: "3");
+        local = (await site.Response("huizhi.aspx", "pid", gd, "pcode", Site.Md5(gd + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
+        Assert.StartsWith("/HZ/huizhi_crjgd.aspx?pid=" + gd, local);
+        Assert.Contains("<span id=\"pid\">" + gd + "</span>", await site.Get(local.Substring(1)));
 
         string yn = "5301" + pid.Substring(1, 6) + Site.Next().ToString("00000").Substring(0, 5);
         Site.AddPhoto(yn);
