@@ -159,16 +159,16 @@ public class PhotoTests
         string old = Site.Pid(400);
         Assert.Contains("该相片已过期", await site.Get("HZ/huizhi_bay.aspx", "pid", old, "pcode", Site.Md5(old + "PHOTO_RECEIPT_SALT_PLACEHOLDER")));
 
-        string legacy = Site.Pid(prefix: "AA2");   // an old-version photo (flag 3) gets the site's own receipt for its type
-        Site.AddPhoto(legacy, xpbz: "3");
-        string local = (await site.Response("huizhi.aspx", "pid", legacy, "pcode", Site.Md5(legacy + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
-        Assert.StartsWith("/HZ/huizhi_shbzk.aspx?pid=" + legacy, local);
-        Assert.Contains("<span id=\"zjlx\">居民身份证</span>", await site.Get(local.Substring(1)));
-        string gd = Site.Pid();   // an old-version photo whose id matches no other type gets the crjgd receipt
-        Site.AddPhoto(gd, xpbz: "3");
-        local = (await site.Response("huizhi.aspx", "pid", gd, "pcode", Site.Md5(gd + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
-        Assert.StartsWith("/HZ/huizhi_crjgd.aspx?pid=" + gd, local);
-        Assert.Contains("<span id=\"pid\">" + gd + "</span>", await site.Get(local.Substring(1)));
+        // An old-version photo (flag 3) gets the site's own receipt for its type; an id that matches no other type gets crjgd.
+        foreach (var (legacy, kind) in new[] { (Site.Pid(prefix: "AA2"), "shbzk"), (Site.Pid(), "crjgd") })
+        {
+            Site.AddPhoto(legacy, xpbz: "3");
+            string local = (await site.Response("huizhi.aspx", "pid", legacy, "pcode", Site.Md5(legacy + "PHOTO_RECEIPT_SALT_PLACEHOLDER"))).Headers.Location.ToString();
+            Assert.StartsWith("/HZ/huizhi_" + kind + ".aspx?pid=" + legacy, local);
+            string receipt = await site.Get(local.Substring(1));
+            Assert.Contains("<span id=\"pid\">" + legacy + "</span>", receipt);
+            Assert.Contains("<span id=\"zjlx\">居民身份证</span>", receipt);
+        }
 
         string yn = "5301" + pid.Substring(1, 6) + Site.Next().ToString("00000").Substring(0, 5);
         Site.AddPhoto(yn);
